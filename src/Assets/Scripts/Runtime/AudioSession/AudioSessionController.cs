@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Bird
+{
+public class AudioSessionController : MonoBehaviour {
+    void Awake()
+	{
+    }
+}
+}

@@ -1,0 +1,9 @@
+using WELSAVAN.UI;
+
+namespace Bird.Circle {
+
+	public class UICircleCanvasController : UICanvasController {
+
+	}
+
+}

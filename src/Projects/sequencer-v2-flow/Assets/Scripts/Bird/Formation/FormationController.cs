@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Bird.Formation
+{
+	public class FormationController : MonoBehaviour
+	{
+	}
+}
