@@ -189,7 +189,7 @@ namespace Bird.Fly {
             Color fromColor = m_GlowRenderer.color;
             Color toColor = isEmitting
                                 ? m_GlowColor
-                                : P7.Utilities.ColorUtility.ColorWithAlpha(m_GlowColor, 0f);
+                                : WELSAVAN.Utilities.ColorUtility.ColorWithAlpha(m_GlowColor, 0f);
 
             if ( isEmitting ) {
                 m_GlowRenderer.enabled = true;

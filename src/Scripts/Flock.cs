@@ -21,7 +21,7 @@ namespace Bird.Fly {
         //
 
         void Awake() {
-            m_Rect = P7.Utilities.RectUtility.ViewportRectToWorldRect(m_ViewportRect, m_Camera);
+            m_Rect = WELSAVAN.Utilities.RectUtility.ViewportRectToWorldRect(m_ViewportRect, m_Camera);
             m_Rect.center += (Vector2)transform.position;
         }
 
@@ -75,7 +75,7 @@ namespace Bird.Fly {
 
             Rect rectToDraw = m_Rect;
             if ( Application.isPlaying == false ) {
-                rectToDraw = P7.Utilities.RectUtility.ViewportRectToWorldRect(m_ViewportRect, m_Camera);
+                rectToDraw = WELSAVAN.Utilities.RectUtility.ViewportRectToWorldRect(m_ViewportRect, m_Camera);
                 rectToDraw.center += (Vector2)transform.position;
             }
             Gizmos.DrawWireCube(rectToDraw.center, rectToDraw.size);

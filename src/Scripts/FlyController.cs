@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using P7.UI;
+using WELSAVAN.UI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -24,7 +24,7 @@ namespace Bird.Fly {
 
             float horizontalOscillationAmplitude = rect.width / 2f;
 
-            Color invisibleColor = P7.Utilities.ColorUtility.ColorWithAlpha(m_SpriteColor, 0);
+            Color invisibleColor = WELSAVAN.Utilities.ColorUtility.ColorWithAlpha(m_SpriteColor, 0);
 
             m_AnimationRoutine.Run(this, m_AnimationData.m_Duration, (float progress01) => {
                 float amount = m_AnimationData.m_Curve.Evaluate(progress01);

@@ -1,6 +1,6 @@
 using System.Collections;
 using UnityEngine;
-using P7.UI;
+using WELSAVAN.UI;
 
 namespace Bird.Draw {
 	public class DrawController : MonoBehaviour, IPathDrawerResponder, IDrawCanvasControllerResponder, IDrawCanvasControllerDataSource, ISceneTransitionResponder {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using P7.Utilities;
+using WELSAVAN.Utilities;
 
 namespace Bird.Draw {
 	public class InstructionPointer : MonoBehaviour {

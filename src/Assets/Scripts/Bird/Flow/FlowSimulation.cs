@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using WELSAVAN.Core;
 using WELSAVAN.Stepp;
 
 namespace Bird.Flow

@@ -1,5 +1,5 @@
 using UnityEngine;
-using WELSAVAN.Core;
+using Bird.Fly;
 using WELSAVAN.Stepp;
 
 namespace Bird.Formation

@@ -1,3 +1,4 @@
+using Bird.Fly;
 using UnityEngine;
 
 namespace Bird.Formation

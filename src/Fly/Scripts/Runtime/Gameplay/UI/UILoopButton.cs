@@ -84,7 +84,7 @@ namespace Bird.Fly
 						StartPulseAnimation();
 						break;
 					case UILoopButtonState.Filled:
-						m_AudioController.NoteOffAll(fadeOut: true);
+						m_AudioController.NoteOffAll(force: true);
 						m_AudioController.ActivateMainSynth();
 						SetCenterGlowVisible(true);
 						SetBorderLineVisible(false);

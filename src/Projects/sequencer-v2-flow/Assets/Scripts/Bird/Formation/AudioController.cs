@@ -1,5 +1,4 @@
 using UnityEngine;
-using WELSAVAN.Core;
 using WELSAVAN.Stepp;
 
 namespace Bird.Formation

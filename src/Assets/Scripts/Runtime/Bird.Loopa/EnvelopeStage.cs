@@ -1,0 +1,9 @@
+namespace WELSAVAN.Loopa
+{
+	public enum EnvelopeStage
+	{
+		Attack,
+		Release,
+		Off
+	}
+}

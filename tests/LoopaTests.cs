@@ -1,0 +1,73 @@
+using System.Linq;
+using UnityEngine;
+using WELSAVAN.Loopa;
+using Xunit;
+
+namespace Bird.Tests
+{
+	public class LoopaTests : EngineTest
+	{
+		static SoundBank Bank(params AudioClip[] clips)
+		{
+			SoundBank bank = ScriptableObject.CreateInstance<SoundBank>();
+			bank.m_Items = clips.Select(clip => new SoundBankItem
+			{
+				m_NoteId = NoteId.C4,
+				m_AudioClip = clip,
+				m_AudioClipLoopIndices = new LoopIndices(0, clip.samples - 1)
+			}).ToArray();
+			return bank;
+		}
+
+		[Fact]
+		public void NoteOnSoundsAndNoteOffReleasesItToSilence()
+		{
+			Loopa loopa = new GameObject("Synth").AddComponent<Loopa>();
+			loopa.SoundBank = Bank(Tone("C4", 0.5f));
+			loopa.EnvelopeSettings = new EnvelopeSettings { m_AttackDurationMS = 10f, m_ReleaseDurationMS = 50f };
+			RunSeconds(0.1f);
+
+			loopa.NoteOn(NoteId.C4);
+			RunSeconds(1f);
+			Assert.Equal(1, loopa.ActiveNoteCount);
+			Assert.True(Peak(m_Blocks.Skip(m_Blocks.Count - 10)) > 0.3f);
+
+			loopa.NoteOff(NoteId.C4);
+			RunSeconds(0.5f);
+			Assert.Equal(0, loopa.ActiveNoteCount);
+			Assert.Equal(0f, Peak(m_Blocks.Skip(m_Blocks.Count - 5)));
+			Assert.Empty(m_Errors);
+		}
+
+		[Fact]
+		public void SoundBankLoadsThroughACoroutineAndSkipsADuplicateNote()
+		{
+			SoundBank bank = Bank(Tone("C4", 0.1f), Tone("Other C4", 0.1f));
+			bool completed = false;
+
+			bank.Load(NewDriver(), () => completed = true);
+			Assert.False(completed);
+
+			RunSeconds(0.1f);
+
+			Assert.True(completed);
+			Assert.True(bank.IsLoaded);
+			Note note;
+			Assert.True(bank.TryGetNote(NoteId.C4, out note));
+			Assert.Equal("C4", bank.m_Items[0].m_AudioClip.name);
+			Assert.Single(m_Errors);
+		}
+
+		[Fact]
+		public void PlayingBeforeTheSoundBankLoadsIsAnError()
+		{
+			Loopa loopa = new GameObject("Synth").AddComponent<Loopa>();
+			loopa.SoundBank = Bank(Tone("C4", 0.1f));
+
+			loopa.NoteOn(NoteId.C4);
+
+			Assert.Equal(0, loopa.ActiveNoteCount);
+			Assert.Single(m_Errors);
+		}
+	}
+}
