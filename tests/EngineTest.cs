@@ -12,6 +12,7 @@ namespace Bird.Tests
 	{
 		protected readonly List<float[]> m_Blocks = new List<float[]>();
 		protected readonly List<string> m_Errors = new List<string>();
+		protected readonly List<string> m_Logs = new List<string>();
 
 		protected EngineTest()
 		{
@@ -19,6 +20,7 @@ namespace Bird.Tests
 			Engine.AudioBlockMixed += block => m_Blocks.Add(block);
 			Application.logMessageReceived += (message, stackTrace, type) =>
 			{
+				m_Logs.Add(message);
 				if (type != LogType.Log)
 				{
 					m_Errors.Add(message);

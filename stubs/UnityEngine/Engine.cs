@@ -85,6 +85,7 @@ namespace UnityEngine
 			s_LoadingClips.Clear();
 			Audio.AudioMixerSnapshot.s_Current = null;
 			AudioBlockMixed = null;
+			Application.ResetLog();
 			s_DontDestroyOnLoadScene = new Scene("DontDestroyOnLoad") { m_Running = true };
 			s_ActiveScene = new Scene(string.Empty) { m_Running = true };
 			s_BuildingScene = null;

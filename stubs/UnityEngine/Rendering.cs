@@ -147,15 +147,6 @@ namespace UnityEngine
 			m_PropertyBlock.CopyFrom(properties);
 		}
 
-		// The colour the renderer shows: a property block's _Color over the material's.
-		internal virtual Color ShownColor
-		{
-			get
-			{
-				Vector4 color = m_PropertyBlock.GetVector("_Color");
-				return color != default(Vector4) ? (Color)color : m_Material != null ? m_Material.color : Color.white;
-			}
-		}
 	}
 
 	public sealed class MeshRenderer : Renderer
@@ -179,10 +170,6 @@ namespace UnityEngine
 			set { m_Color = value; }
 		}
 
-		internal override Color ShownColor
-		{
-			get { return m_Color; }
-		}
 	}
 
 	public sealed class TrailRenderer : Renderer
@@ -213,10 +200,6 @@ namespace UnityEngine
 		{
 		}
 
-		internal override Color ShownColor
-		{
-			get { return m_StartColor; }
-		}
 	}
 
 	public sealed class LineRenderer : Renderer
@@ -260,10 +243,6 @@ namespace UnityEngine
 			set { m_UseWorldSpace = value; }
 		}
 
-		internal override Color ShownColor
-		{
-			get { return m_StartColor; }
-		}
 	}
 
 	// Counts the particles emitted; none are simulated.

@@ -154,6 +154,11 @@ namespace UnityEngine
 			}
 		}
 
+		internal static void ResetLog()
+		{
+			logMessageReceived = null;
+		}
+
 		internal static void Log(string message, LogType type)
 		{
 			Console.Out.WriteLine(type == LogType.Log ? message : type.ToString().ToUpperInvariant() + ": " + message);

@@ -1,0 +1,10 @@
+namespace Bird.Player
+{
+	public static class Scenes
+	{
+		public static void Register()
+		{
+			MenuScene.Register();
+		}
+	}
+}

@@ -1,0 +1,58 @@
+using System.Linq;
+using Bird.Menu;
+using UnityEngine;
+using Xunit;
+
+namespace Bird.Tests
+{
+	using Player = Bird.Player.Player;
+
+	public class MenuTests : EngineTest
+	{
+		public MenuTests()
+		{
+			new Player().Start("Menu");
+			Player.Wait(1f);
+		}
+
+		[Fact]
+		public void BrowsingTurnsTheCubeAndSkyboxAndPlaysASound()
+		{
+			Assert.True(Peak(m_Blocks) > 0.1f);
+			MenuSkyboxTransition skybox = Object.FindObjectOfType<MenuSkyboxTransition>();
+			MenuSoundEffects soundEffects = Object.FindObjectOfType<MenuSoundEffects>();
+
+			Player.Click("Previous");
+			Assert.False(soundEffects.m_AudioSource.isPlaying);
+
+			Player.Click("Next");
+			Assert.True(soundEffects.m_AudioSource.isPlaying);
+			Player.Wait(1f);
+
+			Assert.Equal(Quaternion.AngleAxis(90f, Vector3.up), GameObject.Find("Cube").transform.rotation);
+			Assert.Equal(0.5f, skybox.m_SkyboxMaterial.GetFloat("_Interpolation"));
+			Assert.Equal(0.16f, skybox.m_SkyboxMaterial.GetFloat("_Offset"));
+
+			Player.Click("Next");
+			Player.Click("Next");
+			Player.Wait(1f);
+			Assert.Equal(Quaternion.AngleAxis(180f, Vector3.up), GameObject.Find("Cube").transform.rotation);
+			Assert.Empty(m_Errors);
+		}
+
+		[Fact]
+		public void SelectingPostsTheEnvironmentAndTransitionsToIt()
+		{
+			Engine.RegisterScene("Flock", () => new GameObject("Flock Scene"));
+
+			Player.Click("Next");
+			Player.Click("Select");
+			Player.Wait(0.5f);
+
+			Assert.Contains("ANALYTICS: Environment Selected {Name=Flock}", m_Logs);
+			Assert.Equal("Flock", Engine.ActiveSceneName);
+			Assert.NotNull(GameObject.Find("Flock Scene"));
+			Assert.Null(GameObject.Find("Cube"));
+		}
+	}
+}
