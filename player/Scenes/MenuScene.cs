@@ -10,11 +10,19 @@ namespace Bird.Player
 		public static void Register()
 		{
 			Engine.RegisterScene("Menu", Build);
+			foreach (string language in new[] { "en", "zh-Hans", "jp" })
+			{
+				string path = "Title@" + language;
+				Engine.RegisterResource(path, () => Assets.Sprite(path));
+			}
 		}
 
 		static void Build()
 		{
-			Assets.MainCamera(new Vector3(0f, 0f, -10f), 5f);
+			Camera camera = Assets.MainCamera(new Vector3(0f, 0f, -10f), 5f);
+			OrthographicCameraSizing sizing = camera.gameObject.AddComponent<OrthographicCameraSizing>();
+			sizing.m_Camera = camera;
+			sizing.m_WorldUnitWidth = 16f;
 			Assets.EventSystem();
 
 			EnvironmentSelectionCube cube = Assets.Object<EnvironmentSelectionCube>("Environment Selection Cube");
@@ -24,6 +32,22 @@ namespace Bird.Player
 			cube.m_RotationAxis = Vector3.up;
 			cube.m_RotationDegreesPerIndex = 90f;
 			cube.m_TransitionData = Assets.Animation(0.5f);
+			Assets.Object<Billboard>("Label", cube.transform, new Vector3(0f, 1.5f, 0f)).gameObject.AddComponent<SpriteRenderer>();
+
+			Transform decorations = Assets.Object("Decorations").transform;
+			Move drift = Assets.Object<Move>("Cloud Drift", decorations, new Vector3(-6f, 3f, 2f));
+			drift.m_Direction = Vector3.right;
+			drift.m_Speed = 0.1f;
+			Bob cloud = Assets.Object<Bob>("Cloud", drift.transform);
+			cloud.gameObject.AddComponent<SpriteRenderer>().sprite = Assets.Sprite("Cloud");
+			cloud.m_Amplitude = 0.2f;
+			cloud.m_OffsetRadiansMax = 2f * Mathf.PI;
+			Rotate sun = Assets.Object<Rotate>("Sun", decorations, new Vector3(6f, 3f, 2f));
+			sun.gameObject.AddComponent<SpriteRenderer>().sprite = Assets.Sprite("Sun");
+			sun.m_Direction = Vector3.forward;
+			sun.m_Speed = 10f;
+			sun.m_SpeedVariance = 2f;
+			sun.m_InitialRotationRange = 360f;
 
 			MenuSkyboxTransition skybox = Assets.Object<MenuSkyboxTransition>("Skybox");
 			skybox.m_SkyboxMaterial = Assets.Material("Skybox");
@@ -50,9 +74,26 @@ namespace Bird.Player
 			controller.m_AudioController = audioController;
 
 			Transform canvas = Assets.Object("Canvas").transform;
-			Assets.Button("Previous", canvas, controller.OnPreviousPressed);
-			Assets.Button("Next", canvas, controller.OnNextPressed);
-			Assets.Button("Select", canvas, controller.OnSelectPressed);
+			LocalizedImage title = Assets.Object<LocalizedImage>("Title", canvas);
+			title.m_Image = title.gameObject.AddComponent<UnityEngine.UI.Image>();
+			title.m_SpriteName = "Title";
+			ScalingButton("Previous", canvas, controller.OnPreviousPressed);
+			ScalingButton("Next", canvas, controller.OnNextPressed);
+			ScaleBounce bounce = Assets.Object<ScaleBounce>("Glow", ScalingButton("Select", canvas, controller.OnSelectPressed).transform);
+			bounce.m_MinimumScale = Vector3.one;
+			bounce.m_MaximumScale = Vector3.one * 1.1f;
+			bounce.m_AnimationData = Assets.Animation(1f);
+		}
+
+		static UnityEngine.UI.Button ScalingButton(string name, Transform canvas, UnityEngine.Events.UnityAction onClick)
+		{
+			UnityEngine.UI.Button button = Assets.Button(name, canvas, onClick);
+			UIScalingSelectable scaling = button.gameObject.AddComponent<UIScalingSelectable>();
+			scaling.m_ScaleAnimationData = Assets.Animation(0.1f);
+			scaling.m_DefaultScale = Vector3.one;
+			scaling.m_SelectedScale = Vector3.one * 1.1f;
+			scaling.m_ScaleTransform = button.transform;
+			return button;
 		}
 
 		static AmbientCrossFadeLoop AmbientLoop(string name, Transform parent, float volume, params float[] frequencies)
