@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using WELSAVAN.Stepp;
 
 namespace Bird.Player
 {
@@ -63,6 +64,22 @@ namespace Bird.Player
 		public static Material Material(string name)
 		{
 			return new Material { name = name };
+		}
+
+		public static MusicalScale Scale(params int[] intervals)
+		{
+			MusicalScale scale = ScriptableObject.CreateInstance<MusicalScale>();
+			scale.m_Intervals = intervals;
+			return scale;
+		}
+
+		// A Stepp sound bank with a tone of each note.
+		public static SoundBank SoundBank(string name, float seconds, params NoteIdentifier[] notes)
+		{
+			SoundBank soundBank = ScriptableObject.CreateInstance<SoundBank>();
+			soundBank.name = name;
+			soundBank.m_Items = Array.ConvertAll(notes, note => new SoundBankItem { m_NoteId = (NoteId)note, m_AudioClip = Tone(note, seconds) });
+			return soundBank;
 		}
 
 		public static float Frequency(NoteIdentifier note)

@@ -5,6 +5,8 @@ namespace Bird.Player
 		public static void Register()
 		{
 			MenuScene.Register();
+			FormationScene.Register();
+			FlowScene.Register();
 		}
 	}
 }
