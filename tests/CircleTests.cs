@@ -54,7 +54,7 @@ namespace Bird.Tests
 			{
 				Engine.RunFrame();
 			}
-			Assert.All(towers, t => Assert.True(t.m_StepSequencer.SoundBank.IsLoaded));
+			Assert.All(towers, t => Assert.True(t.m_StepSequencer.IsPlaying && t.m_StepSequencer.SoundBank.IsLoaded));
 
 			// 120 beats a minute: Tower2's sequence of 6 steps lasts 3 s, the others' 8 beats 4 s.
 			Player.Wait(3f);
