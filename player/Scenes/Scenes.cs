@@ -7,6 +7,7 @@ namespace Bird.Player
 			MenuScene.Register();
 			FormationScene.Register();
 			FlowScene.Register();
+			CircleScene.Register();
 		}
 	}
 }
