@@ -91,6 +91,7 @@ namespace Bird.Dive {
 			m_Instrument = new Instrument();
 			m_Instrument.Init();
 			m_Instrument.m_SoundBank = m_SoundBank;
+			m_SoundBank.Load(this);
 		}
 
 		private void OnAudioFilterRead(float[] bufferData, int bufferChannelCount) {
