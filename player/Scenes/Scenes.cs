@@ -8,6 +8,7 @@ namespace Bird.Player
 			FormationScene.Register();
 			FlowScene.Register();
 			CircleScene.Register();
+			DiveScene.Register();
 		}
 	}
 }
