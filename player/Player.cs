@@ -88,9 +88,17 @@ namespace Bird.Player
 			}
 		}
 
+		// A name or a path; a path may end in a child's index: "Birds/1".
 		static GameObject Find(string name)
 		{
 			GameObject gameObject = GameObject.Find(name);
+			int slash = name.LastIndexOf('/');
+			int index;
+			if (gameObject == null && slash > 0 && int.TryParse(name.Substring(slash + 1), out index))
+			{
+				GameObject parent = GameObject.Find(name.Substring(0, slash));
+				gameObject = parent != null && index >= 0 && index < parent.transform.childCount ? parent.transform.GetChild(index).gameObject : null;
+			}
 			if (gameObject == null)
 			{
 				Console.Out.WriteLine("No active object named " + name);

@@ -26,6 +26,7 @@ namespace Bird.Draw {
 		[Header ("Audio")]
 		public AudioController m_AudioController;
 		public float[] m_BirdAmplitudes;
+		public MusicalScale[] m_MusicalScales;
 
 		// UI
 
@@ -182,6 +183,12 @@ namespace Bird.Draw {
 			var currentBird = SelectedBird;
 			var nextBeatDenominator = m_AudioController.NextBeatDenominator(currentBird.BeatDenominator).m_BeatsPerStep;
 			currentBird.BeatDenominator = nextBeatDenominator;
+		}
+
+		public void OnToggleMusicalScale() {
+			var currentBird = SelectedBird;
+			var index = System.Array.IndexOf(m_MusicalScales, currentBird.m_MusicalSequenceGenerator.m_MusicalScale);
+			currentBird.SetMusicalScale(m_MusicalScales[(index + 1) % m_MusicalScales.Length]);
 		}
 
 		// Draw Canvas Controller Datasource

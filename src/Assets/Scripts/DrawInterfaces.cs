@@ -19,6 +19,7 @@ namespace Bird.Draw
 		void OnSelectBird(int index);
 		void OnTogglePlayback();
 		void OnToggleBeatDivision();
+		void OnToggleMusicalScale();
 	}
 
 	public interface IDrawCanvasControllerDataSource

@@ -135,6 +135,11 @@ namespace Bird.Draw
                 Debug.LogError("Cannot alter musical scale whilst drawing.");
                 return;
             }
+
+            if (m_Responder != null)
+            {
+                m_Responder.OnToggleMusicalScale();
+            }
         }
 
         public void OnSelectedBirdPathChanged(Bird bird, int birdIndex)
