@@ -9,6 +9,7 @@ namespace Bird.Player
 			FlowScene.Register();
 			CircleScene.Register();
 			DiveScene.Register();
+			SkyScene.Register();
 		}
 	}
 }
