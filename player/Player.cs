@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -34,7 +35,8 @@ namespace Bird.Player
 		public void Execute(string line)
 		{
 			int comment = line.IndexOf('#');
-			string[] words = (comment >= 0 ? line.Substring(0, comment) : line).Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+			// A name that holds spaces is given in quotes.
+			string[] words = Regex.Matches(comment >= 0 ? line.Substring(0, comment) : line, "\"[^\"]*\"|\\S+").Cast<Match>().Select(m => m.Value.Trim('"')).ToArray();
 			if (words.Length == 0)
 			{
 				return;

@@ -5,6 +5,7 @@ namespace Bird.Player
 		public static void Register()
 		{
 			MenuScene.Register();
+			FlockScene.Register();
 		}
 	}
 }

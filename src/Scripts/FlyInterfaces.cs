@@ -27,6 +27,7 @@ namespace Bird.Fly
 
 	public interface IUILoopButtonResponder
 	{
+		void OnLoopButtonPressed(UILoopButton loopButton);
 		void OnEnterFilledState();
 	}
 

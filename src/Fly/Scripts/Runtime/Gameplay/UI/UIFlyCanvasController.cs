@@ -6,6 +6,15 @@ namespace Bird.Fly
 	{
 		[HideInInspector]
 		public AudioController m_AudioController;
+		public UIEnvelopeButton[] m_EnvelopeButtons;
+
+		public override void CanvasControllerDidLoad()
+		{
+			foreach (UIEnvelopeButton envelopeButton in m_EnvelopeButtons)
+			{
+				envelopeButton.OnPressed += (pressedButton) => m_AudioController.ApplyEnvelopeSettingsToMainSynth(pressedButton.m_Envelope);
+			}
+		}
 
 		public void OnBackButtonPressed()
 		{

@@ -158,6 +158,10 @@ namespace Bird.Fly
 					State = UILoopButtonState.Empty;
 					break;
 			}
+			if (m_Responder != null)
+			{
+				m_Responder.OnLoopButtonPressed(this);
+			}
 		}
 
 		#region IAudioLoopControllerResponder
