@@ -10,6 +10,7 @@ namespace Bird.Player
 			CircleScene.Register();
 			DiveScene.Register();
 			SkyScene.Register();
+			FlockScene.Register();
 		}
 	}
 }
