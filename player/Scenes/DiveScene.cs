@@ -29,6 +29,7 @@ namespace Bird.Player
 		{
 			Camera camera = Assets.MainCamera(new Vector3(0f, 0f, -10f), 5f);
 			Assets.EventSystem();
+			EnvironmentScene.Build("Dive");
 
 			// The grid fills the upper half of the screen (world y 0 to 4), its rows 1 apart in depth; the water lies
 			// below it (world y -4 to -2), where birds diving at 5 units a second arrive within 1.1 seconds.

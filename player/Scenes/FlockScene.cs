@@ -27,6 +27,7 @@ namespace Bird.Player
 		{
 			Camera camera = Assets.MainCamera(new Vector3(0f, 0f, -10f), 5f);
 			Assets.EventSystem();
+			EnvironmentScene.Build("Flock");
 
 			// A major pentatonic scale: two octaves on each grid, low on the left, high on the right.
 			MusicalScale scale = ScriptableObject.CreateInstance<MusicalScale>();

@@ -38,6 +38,7 @@ namespace Bird.Player
 		{
 			Camera camera = Assets.MainCamera(new Vector3(0f, 0f, -10f), 120f);
 			Assets.EventSystem();
+			EnvironmentScene.Build("Sky");
 			UINavigationController navigationController = Assets.Object<UINavigationController>("Canvas");
 
 			AudioController audioController = Assets.Object<AudioController>("Audio");
@@ -201,6 +202,7 @@ namespace Bird.Player
 			toggle.m_StepIndicator.m_FromScale = Vector3.one;
 			toggle.m_StepIndicator.m_ToScale = Vector3.one * 1.6f;
 			toggle.m_StepIndicator.m_VisibleColor = Color.white;
+			toggle.m_Toggle.onValueChanged.AddVoidPersistentListener(toggle.OnToggleValueChanged);
 			return toggle;
 		}
 
@@ -214,6 +216,11 @@ namespace Bird.Player
 			settingsBar.m_PlaybackButtonIcons = new[] { Assets.Sprite("Play"), Assets.Sprite("Stop") };
 			settingsBar.m_BeatDivisionButton = Assets.Button("BeatDivision", settingsBar.transform, canvas.OnBeatDivisionButtonPressed);
 			settingsBar.m_MusicalScaleButton = Assets.Button("Scale", settingsBar.transform, canvas.OnMusicalScaleButtonPressed);
+			UIButtonIconSwitcher scaleIcon = settingsBar.m_MusicalScaleButton.gameObject.AddComponent<UIButtonIconSwitcher>();
+			scaleIcon.m_Button = settingsBar.m_MusicalScaleButton;
+			scaleIcon.m_Icon = Image("Scale Icon", scaleIcon.transform);
+			scaleIcon.m_Icons = s_Scales.Select(scale => Assets.Sprite(scale.name)).ToArray();
+			scaleIcon.m_Button.onClick.AddListener(scaleIcon.OnButtonPressed);
 			canvas.m_BirdSettingsBar = settingsBar;
 			Assets.Button("Back", canvas.transform, canvas.OnBackButtonPressed).transform.localPosition = new Vector3(-600f, 320f, 0f);
 			return canvas;

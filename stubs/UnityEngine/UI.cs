@@ -31,11 +31,17 @@ namespace UnityEngine.Events
 			return copy;
 		}
 
+		// Stand-in: a persistent listener that takes no argument, as a scene wires one to an event that gives one.
+		public void AddVoidPersistentListener(UnityAction call)
+		{
+			m_Listeners.Add(call);
+		}
+
 		protected void InvokeListeners(params object[] arguments)
 		{
 			foreach (Delegate listener in m_Listeners.ToArray())
 			{
-				listener.DynamicInvoke(arguments);
+				listener.DynamicInvoke(listener is UnityAction ? null : arguments);
 			}
 		}
 	}

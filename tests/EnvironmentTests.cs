@@ -1,0 +1,57 @@
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Bird.Tests
+{
+	using Player = Bird.Player.Player;
+
+	public class EnvironmentTests : EngineTest
+	{
+		[Fact]
+		public void RecordToggleRecordsThenSilencesStopsAndPlaysTheRecordingBack()
+		{
+			new Player().Start("Flock");
+			Player.Wait(0.5f);
+			Player.Pointer("down", 0, "Left Musical Grid", new Vector2(192f, 194f));
+			Toggle record = GameObject.Find("Record").GetComponent<Toggle>();
+
+			Player.Click("Record");
+			Assert.True(Everyplay.IsRecording());
+			Assert.NotNull(GameObject.Find("Recording UI/Record/On"));
+			Assert.Null(GameObject.Find("Recording UI/Record/Off"));
+
+			Player.Click("Record");
+			Assert.False(record.interactable);
+			int silenceStart = m_Blocks.Count;
+			Player.Wait(0.4f);
+			Assert.Equal(0f, Peak(m_Blocks.Skip(silenceStart)));
+			Player.Wait(0.2f);
+
+			Assert.False(Everyplay.IsRecording());
+			Assert.Contains("ANALYTICS: Recording Completed {}", m_Logs);
+			Assert.True(record.interactable);
+			Assert.NotNull(GameObject.Find("Recording UI/Record/Off"));
+			int environmentStart = m_Blocks.Count;
+			Player.Wait(0.2f);
+			Assert.True(Peak(m_Blocks.Skip(environmentStart)) > 0.1f);
+		}
+
+		[Fact]
+		public void LeavingAnEnvironmentPostsHowLongItWasPlayed()
+		{
+			new Player().Start("Dive");
+			Player.Wait(2f);
+
+			Player.Click("Back");
+			Player.Wait(0.5f);
+
+			string played = m_Logs.Single(log => log.StartsWith("ANALYTICS: Environment Played {Name=Dive, Duration="));
+			float duration = float.Parse(played.Split('=').Last().TrimEnd('}'), CultureInfo.InvariantCulture);
+			Assert.InRange(duration, 1.9f, 2.2f);
+			Assert.Equal("Menu", Engine.ActiveSceneName);
+		}
+	}
+}
