@@ -1,6 +1,7 @@
 // The Circle scene: three towers of circling birds, each a step sequencer on the shared metronome; the camera
 // controller with the main angle; the navigation controller that shows the circle canvas and, on a tower's focus, the
 // tower canvas (raise, lower and change-bird hold buttons, Back). The prefabs: the two canvases and "Bird - Circle".
+using System.Linq;
 using Bird.Circle;
 using UnityEngine;
 using UnityEngine.UI;
@@ -28,8 +29,8 @@ namespace Bird.Player
 			Assets.EventSystem();
 			UINavigationController navigationController = Assets.Object<UINavigationController>("UI");
 
-			MusicalScale majorPentatonic = Scale(2, 2, 3, 2, 3);
-			MusicalScale minorPentatonic = Scale(3, 2, 2, 3, 2);
+			MusicalScale majorPentatonic = Assets.Scale(2, 2, 3, 2, 3);
+			MusicalScale minorPentatonic = Assets.Scale(3, 2, 2, 3, 2);
 			var towers = new[]
 			{
 				Tower("Tower1", -6f, 8, 1, majorPentatonic, navigationController),
@@ -93,25 +94,10 @@ namespace Bird.Player
 			return angle;
 		}
 
-		static MusicalScale Scale(params int[] intervals)
-		{
-			MusicalScale scale = ScriptableObject.CreateInstance<MusicalScale>();
-			scale.m_Intervals = intervals;
-			return scale;
-		}
-
 		// A tone for each note the tower's birds can reach.
 		static SoundBank Sounds(string name, MusicalScale scale)
 		{
-			SoundBank soundBank = ScriptableObject.CreateInstance<SoundBank>();
-			soundBank.name = name;
-			soundBank.m_Items = new SoundBankItem[kMaximumHeight + 1];
-			for (int i = 0; i <= kMaximumHeight; i++)
-			{
-				NoteIdentifier note = scale.NoteAtIndex(i, kRootNote);
-				soundBank.m_Items[i] = new SoundBankItem { m_NoteId = (NoteId)note, m_AudioClip = Assets.Tone(note, 0.4f) };
-			}
-			return soundBank;
+			return Assets.SoundBank(name, 0.4f, Enumerable.Range(0, kMaximumHeight + 1).Select(i => scale.NoteAtIndex(i, kRootNote)).ToArray());
 		}
 
 		static Component BirdPrefab()

@@ -46,12 +46,8 @@ namespace Bird.Player
 			ActorCollider water = Assets.Object<ActorCollider>("Water");
 			water.m_Bounds = new Bounds(new Vector3(0f, -3f, 0f), new Vector3(20f, 2f, 4f));
 
-			var scale = ScriptableObject.CreateInstance<MusicalScale>();
-			scale.m_Intervals = new[] { 2, 2, 3, 2, 3 };
-			var soundBank = ScriptableObject.CreateInstance<SoundBank>();
-			soundBank.name = "Dive";
-			soundBank.m_Items = Enumerable.Range(0, 18).Select(i => scale.NoteAtIndex(i, NoteIdentifier.C3))
-				.Select(note => new SoundBankItem { m_NoteId = (NoteId)note, m_AudioClip = Assets.Tone(note, 1f) }).ToArray();
+			MusicalScale scale = Assets.Scale(2, 2, 3, 2, 3);
+			SoundBank soundBank = Assets.SoundBank("Dive", 1f, Enumerable.Range(0, 18).Select(i => scale.NoteAtIndex(i, NoteIdentifier.C3)).ToArray());
 
 			simulation.m_MaximumNumberOfSpawners = 18;
 			simulation.m_SpawnVelocity = new Vector3(0f, -5f, 0f);

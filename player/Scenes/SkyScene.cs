@@ -78,9 +78,8 @@ namespace Bird.Player
 
 		static MusicalScale Scale(string name, params int[] intervals)
 		{
-			MusicalScale scale = ScriptableObject.CreateInstance<MusicalScale>();
+			MusicalScale scale = Assets.Scale(intervals);
 			scale.name = name;
-			scale.m_Intervals = intervals;
 			return scale;
 		}
 
@@ -99,10 +98,7 @@ namespace Bird.Player
 					}
 				}
 			}
-			SoundBank soundBank = ScriptableObject.CreateInstance<SoundBank>();
-			soundBank.name = "Sky";
-			soundBank.m_Items = notes.Select(note => new SoundBankItem { m_NoteId = (NoteId)note, m_AudioClip = Assets.Tone(note, 0.6f) }).ToArray();
-			return soundBank;
+			return Assets.SoundBank("Sky", 0.6f, notes.ToArray());
 		}
 
 		// The bird flies its body along the path; its model (hidden until it plays) turns and shrinks at the path's end.
