@@ -56,11 +56,6 @@ namespace UnityEngine
 			get { return m_Frequency; }
 		}
 
-		public float length
-		{
-			get { return (float)samples / m_Frequency; }
-		}
-
 		public AudioDataLoadState loadState
 		{
 			get { return m_LoadState; }
@@ -126,7 +121,6 @@ namespace UnityEngine
 
 		[SerializeField] AudioClip m_Clip;
 		[SerializeField] float m_Volume = 1f;
-		[SerializeField] bool m_Loop;
 		[SerializeField] bool m_PlayOnAwake = true;
 
 		bool m_Playing;
@@ -143,12 +137,6 @@ namespace UnityEngine
 		{
 			get { return m_Volume; }
 			set { m_Volume = Mathf.Clamp01(value); }
-		}
-
-		public bool loop
-		{
-			get { return m_Loop; }
-			set { m_Loop = value; }
 		}
 
 		public bool playOnAwake
@@ -196,17 +184,7 @@ namespace UnityEngine
 			if (m_Playing && m_Clip != null)
 			{
 				m_Position = Write(block, m_Clip, m_Position, 1f);
-				if (m_Position >= m_Clip.samples)
-				{
-					if (m_Loop)
-					{
-						m_Position %= m_Clip.samples;
-					}
-					else
-					{
-						m_Playing = false;
-					}
-				}
+				m_Playing = m_Position < m_Clip.samples;
 			}
 			foreach (Voice voice in m_OneShots)
 			{
@@ -222,10 +200,6 @@ namespace UnityEngine
 			for (int frame = 0; frame < frames; frame++)
 			{
 				long clipFrame = (long)position;
-				if (m_Loop && audioClip == m_Clip && m_Playing)
-				{
-					clipFrame %= audioClip.samples;
-				}
 				for (int channel = 0; channel < Engine.kChannelCount; channel++)
 				{
 					block[frame * Engine.kChannelCount + channel] += audioClip.Sample(clipFrame, channel) * volumeScale;

@@ -200,11 +200,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		internal static bool IsSceneLoadPending
-		{
-			get { return s_PendingScene != null; }
-		}
-
 		static void LoadSceneNow(string name)
 		{
 			foreach (GameObject gameObject in s_GameObjects.Where(g => g.m_Scene == s_ActiveScene && g.transform.parent == null).ToArray())

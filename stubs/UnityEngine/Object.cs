@@ -118,14 +118,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void DestroyImmediate(Object obj)
-		{
-			if (IsAlive(obj))
-			{
-				obj.DestroyNow();
-			}
-		}
-
 		internal virtual void DestroyNow()
 		{
 			m_Destroyed = true;

@@ -57,19 +57,6 @@ namespace UnityEngine
 		{
 			return ViewportToWorldPoint(ScreenToViewportPoint(position));
 		}
-
-		public Vector3 WorldToViewportPoint(Vector3 position)
-		{
-			Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-			float halfHeight = m_OrthographicSize;
-			float halfWidth = halfHeight * aspect;
-			return new Vector3((local.x / halfWidth + 1f) / 2f, (local.y / halfHeight + 1f) / 2f, local.z);
-		}
-
-		public Vector3 WorldToScreenPoint(Vector3 position)
-		{
-			return ViewportToScreenPoint(WorldToViewportPoint(position));
-		}
 	}
 
 	public class Sprite : Object
@@ -218,11 +205,6 @@ namespace UnityEngine
 		public void SetPositions(Vector3[] positions)
 		{
 			System.Array.Copy(positions, m_Positions, Mathf.Min(positions.Length, m_Positions.Length));
-		}
-
-		public Vector3 GetPosition(int index)
-		{
-			return m_Positions[index];
 		}
 
 		public Color startColor

@@ -16,11 +16,6 @@ namespace UnityEngine
 		{
 			get { return Engine.kFrameDuration; }
 		}
-
-		public static int frameCount
-		{
-			get { return Engine.s_FrameCount; }
-		}
 	}
 
 	public enum TouchPhase
@@ -183,11 +178,6 @@ namespace UnityEngine
 			Log(string.Format(CultureInfo.InvariantCulture, format, args));
 		}
 
-		public static void LogWarning(object message)
-		{
-			Application.Log(Convert.ToString(message, CultureInfo.InvariantCulture), LogType.Warning);
-		}
-
 		public static void LogError(object message)
 		{
 			Application.Log(Convert.ToString(message, CultureInfo.InvariantCulture), LogType.Error);
@@ -222,12 +212,6 @@ namespace UnityEngine
 		public static void SetInt(string key, int value)
 		{
 			s_Values[key] = value;
-		}
-
-		public static int GetInt(string key, int defaultValue = 0)
-		{
-			object value;
-			return s_Values.TryGetValue(key, out value) && value is int i ? i : defaultValue;
 		}
 
 		public static void DeleteAll()
@@ -290,22 +274,12 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-	public struct Scene
-	{
-		public string name { get; internal set; }
-	}
-
 	// Scenes are those the host registers with Engine.RegisterScene; a load happens at the start of the next frame.
 	public static class SceneManager
 	{
 		public static void LoadScene(string sceneName)
 		{
 			Engine.LoadScene(sceneName);
-		}
-
-		public static Scene GetActiveScene()
-		{
-			return new Scene { name = Engine.ActiveSceneName };
 		}
 	}
 }
