@@ -535,11 +535,6 @@ namespace UnityEngine
 
 			Engine.ActiveChanged(gameObject, wasActive);
 		}
-
-		public Transform Find(string childName)
-		{
-			return m_Children.FirstOrDefault(child => child.name == childName);
-		}
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
