@@ -108,7 +108,9 @@ namespace Bird.Player
 			return gameObject;
 		}
 
-		// A pointer event to the object's enabled handlers, as the event system sends it; one frame runs.
+		// A pointer event to the object's enabled handlers, as the event system sends it; one frame runs. Where the object
+		// has a collider, the raycast is on it only if the screen point falls on it: a down or click that misses reaches
+		// no handler, and a drag or up that misses carries a raycast on nothing.
 		public static void Pointer(string phase, int pointerId, string name, Vector2 screenPosition)
 		{
 			GameObject target = Find(name);
@@ -117,20 +119,27 @@ namespace Bird.Player
 				return;
 			}
 
-			Camera camera = Camera.main;
-			Vector3 screenPoint = new Vector3(screenPosition.x, screenPosition.y, Vector3.Dot(target.transform.position - camera.transform.position, camera.transform.forward));
+			Vector3 worldPosition;
+			bool hit = Raycast(target, Camera.main, screenPosition, out worldPosition);
+			if (!hit && (phase == "down" || phase == "click"))
+			{
+				Console.Out.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} is not at {1} {2}", name, screenPosition.x, screenPosition.y));
+				Engine.RunFrame();
+				return;
+			}
+
 			var eventData = new PointerEventData
 			{
 				pointerId = pointerId,
 				position = screenPosition,
-				pointerCurrentRaycast = new RaycastResult { gameObject = target, worldPosition = camera.ScreenToWorldPoint(screenPoint) },
-				hovered = new List<GameObject> { target }
+				pointerCurrentRaycast = hit ? new RaycastResult { gameObject = target, worldPosition = worldPosition } : new RaycastResult(),
+				hovered = hit ? new List<GameObject> { target } : new List<GameObject>()
 			};
 
 			EventSystem eventSystem = EventSystem.current;
 			if (eventSystem != null)
 			{
-				eventSystem.SetPointerOverGameObject(pointerId, phase == "up" || phase == "click" ? null : target);
+				eventSystem.SetPointerOverGameObject(pointerId, !hit || phase == "up" || phase == "click" ? null : target);
 			}
 
 			foreach (MonoBehaviour handler in target.GetComponents<MonoBehaviour>().Where(h => h.enabled))
@@ -152,6 +161,40 @@ namespace Bird.Player
 				}
 			}
 			Engine.RunFrame();
+		}
+
+		// Where the screen point, seen along the main camera's view, meets the object's box collider, as a physics
+		// raycaster finds it. An object without one, such as a UI graphic, is met on its plane.
+		static bool Raycast(GameObject target, Camera camera, Vector2 screenPosition, out Vector3 worldPosition)
+		{
+			Vector3 forward = camera.transform.forward;
+			Vector3 origin = camera.ScreenToWorldPoint(new Vector3(screenPosition.x, screenPosition.y, 0f));
+			BoxCollider collider = target.GetComponent<BoxCollider>();
+			if (collider == null)
+			{
+				worldPosition = origin + forward * Vector3.Dot(target.transform.position - origin, forward);
+				return true;
+			}
+
+			Vector3 from = target.transform.InverseTransformPoint(origin) - collider.center;
+			Vector3 along = target.transform.InverseTransformPoint(origin + forward) - collider.center - from;
+			float enter = float.NegativeInfinity;
+			float exit = float.PositiveInfinity;
+			foreach (Vector3 axis in new[] { Vector3.right, Vector3.up, Vector3.forward })
+			{
+				float halfSize = Vector3.Dot(collider.size, axis) / 2f;
+				float start = Vector3.Dot(from, axis);
+				float step = Vector3.Dot(along, axis);
+				if (step == 0f)
+				{
+					exit = Math.Abs(start) > halfSize ? float.NegativeInfinity : exit;
+					continue;
+				}
+				enter = Math.Max(enter, Math.Min((-halfSize - start) / step, (halfSize - start) / step));
+				exit = Math.Min(exit, Math.Max((-halfSize - start) / step, (halfSize - start) / step));
+			}
+			worldPosition = origin + forward * enter;
+			return enter <= exit;
 		}
 
 		// The button on the object fires, or its toggle flips, if it is interactable.

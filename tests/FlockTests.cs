@@ -59,7 +59,7 @@ namespace Bird.Tests
 			Assert.True(!CellLit(0) && CellLit(1) && !BirdGlows(0) && BirdGlows(1));
 
 			Player.Pointer("up", 0, "Left Musical Grid", kD4);
-			Player.Wait(1f);
+			Player.Wait(1.5f);
 			Assert.Equal(0f, Peak(m_Blocks.Skip(m_Blocks.Count - 10)));
 			Assert.True(!CellLit(1) && !BirdGlows(1));
 			Assert.Equal(Vector3.zero, flock.m_Target.position);
@@ -69,6 +69,23 @@ namespace Bird.Tests
 			Player.Wait(0.5f);
 			Assert.Equal(2, m_Controller.m_AudioController.m_MainSynth.ActiveNoteCount);
 			Assert.True(Peak(m_Blocks.Skip(m_Blocks.Count - 10)) > 0.4f);
+			Assert.Empty(m_Errors);
+		}
+
+		[Fact]
+		public void APressBetweenTheGridsPlaysNothingAndADragOffTheGridKeepsItsNote()
+		{
+			Vector2 between = new Vector2(640f, 400f);
+			Player.Pointer("down", 0, "Left Musical Grid", between);
+			Player.Wait(0.5f);
+			Assert.Equal(0, m_Controller.m_AudioController.m_MainSynth.ActiveNoteCount);
+			Assert.False(CellLit(0));
+
+			Player.Pointer("down", 0, "Left Musical Grid", kC4);
+			Player.Pointer("drag", 0, "Left Musical Grid", between);
+			Player.Wait(0.5f);
+			Assert.Equal(131f, Pitch(m_Blocks.Skip(m_Blocks.Count - 20)), 0);
+			Assert.True(CellLit(0));
 			Assert.Empty(m_Errors);
 		}
 
@@ -95,7 +112,7 @@ namespace Bird.Tests
 
 			// The loop's second pass, two seconds after the first: silent where the capture was, then the note again.
 			Player.Wait(1.3f);
-			Assert.Equal(0f, Peak(m_Blocks.Skip(start + BlockAt(3.2)).Take(BlockAt(0.7))));
+			Assert.Equal(0f, Peak(m_Blocks.Skip(start + BlockAt(3.6)).Take(BlockAt(0.3))));
 			Assert.Equal(131f, Pitch(m_Blocks.Skip(start + BlockAt(4.05)).Take(BlockAt(0.3))), 0);
 			Assert.True(BirdGlows(0));
 

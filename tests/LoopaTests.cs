@@ -39,6 +39,33 @@ namespace Bird.Tests
 			Assert.Empty(m_Errors);
 		}
 
+		// A clip of one constant value: the mix is the envelope. Attack 800 ms, release 2000 ms, as the Swell button gives.
+		[Fact]
+		public void TheEnvelopeTakesItsTimesFromItsSettingsAndBothChannelsFollowIt()
+		{
+			AudioClip level = AudioClip.Create("Level", Engine.kSampleRate, 1, Engine.kSampleRate, false);
+			level.SetData(Enumerable.Repeat(0.5f, Engine.kSampleRate).ToArray(), 0);
+			Loopa loopa = new GameObject("Synth").AddComponent<Loopa>();
+			loopa.SoundBank = Bank(level);
+			loopa.EnvelopeSettings = new EnvelopeSettings { m_AttackDurationMS = 800f, m_ReleaseDurationMS = 2000f };
+			RunSeconds(0.1f);
+
+			loopa.NoteOn(NoteId.C4);
+			RunSeconds(1f);
+			loopa.NoteOff(NoteId.C4);
+			RunSeconds(1.5f);
+
+			float[] samples = m_Blocks.SelectMany(b => b).ToArray();
+			float[] left = samples.Where((sample, i) => i % 2 == 0).ToArray();
+			Assert.Equal(left, samples.Where((sample, i) => i % 2 == 1));
+			int start = System.Array.FindIndex(left, sample => sample > 0f);
+			int held = System.Array.FindIndex(left, start, sample => sample >= 0.9f * 0.5f);
+			int release = Enumerable.Range(held, left.Length - held).First(i => left[i] < left[i - 1]);
+			int faded = System.Array.FindIndex(left, release, sample => sample <= left[release - 1] / 30f);
+			Assert.InRange((held - start) / (float)Engine.kSampleRate, 0.26f, 0.27f);
+			Assert.InRange((faded - release) / (float)Engine.kSampleRate, 0.98f, 0.99f);
+		}
+
 		[Fact]
 		public void SoundBankLoadsThroughACoroutineAndSkipsADuplicateNote()
 		{

@@ -52,9 +52,9 @@ namespace WELSAVAN.Loopa
 			float sampleRateRatio = m_SampleRate / (float)outputBufferSampleRate * playbackSpeed;
 			int totalFramesToOutput = outputBuffer.Length / outputBufferChannelCount;
 			int channelOffset = 0;
-			for (int outputChannel = 0; outputChannel < outputBufferChannelCount; outputChannel++)
+			for (int outputFrame = bufferFrameOffset; outputFrame < totalFramesToOutput; outputFrame++)
 			{
-				for (int outputFrame = bufferFrameOffset; outputFrame < totalFramesToOutput; outputFrame++)
+				for (int outputChannel = 0; outputChannel < outputBufferChannelCount; outputChannel++)
 				{
 					float m_DataFrame = dataOffset + (outputFrame - bufferFrameOffset) * sampleRateRatio;
 
@@ -76,15 +76,15 @@ namespace WELSAVAN.Loopa
 					int outputSampleIndex = outputFrame * outputBufferChannelCount + outputChannel;
 					outputBuffer[outputSampleIndex] += interpolatedMag * envelope.Amplitude;
 
-					// update envelope
-					envelope.AdvanceFrame();
+					channelOffset++;
+					if (channelOffset >= m_ChannelCount)
+					{
+						channelOffset = 0;
+					}
 				}
 
-				channelOffset++;
-				if (channelOffset >= m_ChannelCount)
-				{
-					channelOffset = 0;
-				}
+				// update envelope
+				envelope.AdvanceFrame();
 			}
 
 			return dataOffset + (totalFramesToOutput - bufferFrameOffset) * sampleRateRatio;
