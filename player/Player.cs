@@ -184,19 +184,40 @@ namespace Bird.Player
 			foreach (GameObject gameObject in Engine.GameObjects.Where(g => g.activeInHierarchy))
 			{
 				Transform transform = gameObject.transform;
-				string line = string.Format(CultureInfo.InvariantCulture, "{0} position {1} rotation {2}", Path(transform), transform.position, transform.eulerAngles);
+				string line = string.Format(CultureInfo.InvariantCulture, "{0} position {1} rotation {2} scale {3}", Path(transform), transform.position, transform.eulerAngles, transform.lossyScale);
 				Renderer renderer = gameObject.GetComponent<Renderer>();
 				Graphic graphic = gameObject.GetComponent<Graphic>();
+				Camera camera = gameObject.GetComponent<Camera>();
 				if (renderer != null)
 				{
 					line += string.Format(" {0} enabled {1} color {2}", renderer.GetType().Name, renderer.enabled, Shown(renderer));
+					line += SpriteName((renderer as SpriteRenderer)?.sprite);
+					Material material = renderer.sharedMaterial;
+					foreach (string property in material != null ? material.GetPropertyNames(MaterialPropertyType.Float) : new string[0])
+					{
+						line += string.Format(CultureInfo.InvariantCulture, " {0} {1:0.000}", property, material.GetFloat(property));
+					}
 				}
 				else if (graphic != null)
 				{
 					line += string.Format(" {0} enabled {1} color {2}", graphic.GetType().Name, graphic.enabled, graphic.color);
+					Image image = graphic as Image;
+					if (image != null)
+					{
+						line += SpriteName(image.sprite) + string.Format(CultureInfo.InvariantCulture, " fill {0:0.000}", image.fillAmount);
+					}
+				}
+				if (camera != null)
+				{
+					line += string.Format(CultureInfo.InvariantCulture, " Camera size {0:0.00}", camera.orthographicSize);
 				}
 				Console.Out.WriteLine(line);
 			}
+		}
+
+		static string SpriteName(Sprite sprite)
+		{
+			return sprite != null ? " sprite " + sprite.name : "";
 		}
 
 		static string Path(Transform transform)

@@ -52,6 +52,8 @@ namespace Bird.Player
 			MenuSkyboxTransition skybox = Assets.Object<MenuSkyboxTransition>("Skybox");
 			skybox.m_SkyboxMaterial = Assets.Material("Skybox");
 			skybox.m_SkyboxMaterial.SetFloat("_Offset", 0.05f);
+			// The sky dome the skybox material is drawn on.
+			skybox.gameObject.AddComponent<MeshRenderer>().sharedMaterial = skybox.m_SkyboxMaterial;
 			skybox.m_TransitionData = Assets.Animation(0.5f);
 
 			AudioController audioController = Assets.Object<AudioController>("Audio");

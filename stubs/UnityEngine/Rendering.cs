@@ -63,6 +63,11 @@ namespace UnityEngine
 	{
 	}
 
+	public enum MaterialPropertyType
+	{
+		Float
+	}
+
 	public class Material : Object
 	{
 		readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
@@ -78,6 +83,12 @@ namespace UnityEngine
 		public void SetFloat(string propertyName, float value)
 		{
 			m_Floats[propertyName] = value;
+		}
+
+		// The floats set on the material (a shader would name its properties).
+		public string[] GetPropertyNames(MaterialPropertyType type)
+		{
+			return m_Floats.Keys.ToArray();
 		}
 	}
 
