@@ -41,6 +41,12 @@ namespace Bird.Tests
 		}
 
 		[Fact]
+		public void OnlyTheSelectedBirdsToggleStartsSelected()
+		{
+			Assert.Equal(new[] { 1f, 0.4f, 0.4f }, Object.FindObjectsOfType<UISelectBirdToggle>().Select(t => t.m_Icon.color.a));
+		}
+
+		[Fact]
 		public void DrawingGivesTheBirdAPathItFliesWhileItsSequencerPlaysANotePerCurve()
 		{
 			// Two segments right, one left, two up and to the right (a segment is 96 pixels).

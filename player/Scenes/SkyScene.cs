@@ -188,6 +188,8 @@ namespace Bird.Player
 			toggle.m_Toggle.targetGraphic = toggle.m_Icon;
 			toggle.m_SelectedColor = Color.white;
 			toggle.m_DeselectedColor = new Color(1f, 1f, 1f, 0.4f);
+			// The toggle starts off, its icon deselected: Create turns on only the selected bird's toggle, which colours it.
+			toggle.m_Icon.color = toggle.m_DeselectedColor;
 			toggle.m_HasPathIcon = Image("Has Path", toggle.transform);
 			toggle.m_HasPathIconColor = Color.white;
 			toggle.m_AnimationData = Assets.Animation(0.2f);
