@@ -52,12 +52,17 @@ namespace Bird.Tests
 
 		static void Drag(params float[] xs)
 		{
-			foreach (float x in xs)
+			Drag(xs.Select(x => new Vector2(x, 276f)).ToArray());
+		}
+
+		static void Drag(params Vector2[] points)
+		{
+			foreach (Vector2 point in points)
 			{
-				Engine.SetMouse(new Vector2(x, 276f), true);
+				Engine.SetMouse(point, true);
 				Engine.RunFrame();
 			}
-			Engine.SetMouse(new Vector2(xs.Last(), 276f), false);
+			Engine.SetMouse(points.Last(), false);
 			Engine.RunFrame();
 		}
 
@@ -83,6 +88,27 @@ namespace Bird.Tests
 			Assert.InRange(bird.transform.position.x, -7.11f + 3.9f, -7.11f + 4f);
 			Assert.Equal(-1.17f, bird.transform.position.y, 2);
 			Assert.True(Peak(m_Blocks.Skip(start)) > 0.2f);
+			Assert.Empty(m_Errors);
+		}
+
+		[Fact]
+		public void AnActorButtonGivesTheNextPathToItsActorAndBothBirdsFly()
+		{
+			new Player().Start("Flow");
+			Player.Wait(0.5f);
+			Drag(128f, 328f, 528f, 728f, 928f, 1152f);
+
+			// Up the fourth column, at x 1.42.
+			Player.Click("Actor 2");
+			Drag(new[] { 108f, 208f, 308f, 408f, 508f, 612f }.Select(y => new Vector2(742f, y)).ToArray());
+			Actor[] actors = Object.FindObjectOfType<FlowSimulation>().Actors;
+			Assert.Equal(6, actors[0].m_Path.Length);
+			Assert.All(actors[1].m_Path, point => Assert.Equal(1.42f, point.x, 2));
+			Player.Wait(0.5f);
+			Flow.Bird[] birds = Object.FindObjectsOfType<Flow.Bird>();
+			Assert.Equal(new[] { actors[0], actors[1] }, birds.Select(b => b.m_Actor));
+			Assert.Equal(-1.17f, birds[0].transform.position.y, 2);
+			Assert.Equal(1.42f, birds[1].transform.position.x, 2);
 			Assert.Empty(m_Errors);
 		}
 	}

@@ -1,5 +1,5 @@
 // The Flow prototype: draw a path with the mouse; a bird follows it over a grid of note colliders, and each collider
-// it enters sounds its note.
+// it enters sounds its note. A button per actor chooses the actor the next path is for.
 using System.Linq;
 using Bird.Flow;
 using UnityEngine;
@@ -48,6 +48,14 @@ namespace Bird.Player
 			int noteCount = simulation.m_GridColumnCount * simulation.m_GridRowCount;
 			simulation.m_SoundBank = Assets.SoundBank("Flow", 0.5f, Enumerable.Range(0, noteCount).Select(i => simulation.m_MusicalScale.NoteAtIndex(i, simulation.m_OriginNote)).ToArray());
 			simulation.m_PathDrawer = pathDrawer;
+
+			// A button per actor, along the top: the next path drawn is for its actor.
+			Transform canvas = Assets.Object("Canvas").transform;
+			for (int i = 0; i < simulation.m_ActorCount; i++)
+			{
+				int index = i;
+				Assets.Button("Actor " + (index + 1), canvas, () => simulation.MakeActorAtIndexEditable(index)).transform.localPosition = new Vector3(-450f + 300f * index, 320f, 0f);
+			}
 
 			BirdManager birdManager = Assets.Object<BirdManager>("Birds");
 			birdManager.m_Simulation = simulation;
