@@ -2,6 +2,7 @@
 // SceneTransitionManager, then runs the commands read from standard input, one a line.
 using System;
 using System.IO;
+using UnityEngine;
 
 namespace Bird.Player
 {
@@ -31,6 +32,7 @@ namespace Bird.Player
 			{
 				player.Execute(line);
 			}
+			Engine.Quit();
 
 			if (wavPath != null)
 			{

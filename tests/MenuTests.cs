@@ -45,11 +45,20 @@ namespace Bird.Tests
 		{
 			Engine.RegisterScene("Flock", () => new GameObject("Flock Scene"));
 
+			MenuSoundEffects soundEffects = Object.FindObjectOfType<MenuSoundEffects>();
 			Player.Click("Next");
+			Player.Wait(0.5f);
 			Player.Click("Select");
+			Player.Click("Select");
+
+			// The select sound plays out before the transition.
+			Player.Wait(0.5f);
+			Assert.True(soundEffects.m_AudioSource.isPlaying);
+			Assert.Equal("Menu", Engine.ActiveSceneName);
 			Player.Wait(0.5f);
 
-			Assert.Contains("ANALYTICS: Environment Selected {Name=Flock}", m_Logs);
+			Assert.Single(m_Logs.Where(log => log == "ANALYTICS: Environment Selected {Name=Flock}"));
+			Assert.Empty(m_Errors);
 			Assert.Equal("Flock", Engine.ActiveSceneName);
 			Assert.NotNull(GameObject.Find("Flock Scene"));
 			Assert.Null(GameObject.Find("Cube"));

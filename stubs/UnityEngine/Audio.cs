@@ -56,6 +56,11 @@ namespace UnityEngine
 			get { return m_Frequency; }
 		}
 
+		public float length
+		{
+			get { return samples / (float)m_Frequency; }
+		}
+
 		public AudioDataLoadState loadState
 		{
 			get { return m_LoadState; }

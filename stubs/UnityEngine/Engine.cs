@@ -187,6 +187,15 @@ namespace UnityEngine
 			s_MouseDown = s_MouseUp = false;
 		}
 
+		// Quits as closing the application does: the objects of every scene are destroyed.
+		public static void Quit()
+		{
+			foreach (GameObject gameObject in LoadedGameObjects().Where(g => g.transform.parent == null))
+			{
+				gameObject.DestroyNow();
+			}
+		}
+
 		// Scenes and resources
 
 		internal static bool LoadScene(string name)

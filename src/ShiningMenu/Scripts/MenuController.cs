@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 namespace Bird.Menu
@@ -15,6 +16,8 @@ namespace Bird.Menu
 
         private int m_Index;
 
+        private bool m_IsSelecting;
+
         public void OnPreviousPressed()
         {
             ShowIndex(m_Index - 1);
@@ -27,16 +30,30 @@ namespace Bird.Menu
 
         public void OnSelectPressed()
         {
-            string environmentName = kEnvironmentNames[m_Index];
+            if (m_IsSelecting)
+            {
+                return;
+            }
+
+            StartCoroutine(SelectRoutine(kEnvironmentNames[m_Index]));
+        }
+
+        // The select sound plays out before the transition starts; meanwhile the menu takes no other press.
+        private IEnumerator SelectRoutine(string environmentName)
+        {
+            m_IsSelecting = true;
 
             m_AudioController.OnEnvironmentSelected();
             Analytics.PostEnvironmentSelected(environmentName);
+
+            yield return new WaitForSeconds(m_AudioController.m_MenuSoundEffects.m_SelectEnvironmentAudioClip.length);
+
             SceneTransitionManager.SharedTransitionManager.TransitionToScene(environmentName);
         }
 
         private void ShowIndex(int index)
         {
-            if (index < 0 || index >= kEnvironmentNames.Length)
+            if (m_IsSelecting || index < 0 || index >= kEnvironmentNames.Length)
             {
                 return;
             }
