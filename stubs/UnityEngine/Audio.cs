@@ -157,12 +157,6 @@ namespace UnityEngine
 			m_Position = 0;
 		}
 
-		public void Stop()
-		{
-			m_Playing = false;
-			m_OneShots.Clear();
-		}
-
 		public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
 		{
 			if (clip != null)

@@ -29,22 +29,14 @@ namespace UnityEngine
 
 		public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
 
-		public float x { get => m_XMin; set => m_XMin = value; }
-		public float y { get => m_YMin; set => m_YMin = value; }
-		public float width { get => m_Width; set => m_Width = value; }
-		public float height { get => m_Height; set => m_Height = value; }
+		public float x => m_XMin;
+		public float y => m_YMin;
+		public float width => m_Width;
+		public float height => m_Height;
 		public float xMax => m_Width + m_XMin;
 		public float yMax => m_Height + m_YMin;
 
-		public Vector2 size
-		{
-			get => new Vector2(m_Width, m_Height);
-			set
-			{
-				m_Width = value.x;
-				m_Height = value.y;
-			}
-		}
+		public Vector2 size => new Vector2(m_Width, m_Height);
 
 		public Vector2 center
 		{
@@ -93,9 +85,9 @@ namespace UnityEngine
 			m_Extents = size * 0.5f;
 		}
 
-		public Vector3 center { get => m_Center; set => m_Center = value; }
-		public Vector3 extents { get => m_Extents; set => m_Extents = value; }
-		public Vector3 size { get => m_Extents * 2f; set => m_Extents = value * 0.5f; }
+		public Vector3 center => m_Center;
+		public Vector3 extents => m_Extents;
+		public Vector3 size => m_Extents * 2f;
 		public Vector3 min => m_Center - m_Extents;
 		public Vector3 max => m_Center + m_Extents;
 

@@ -240,13 +240,6 @@ namespace UnityEngine
 
 	public class Collider : Component
 	{
-		[SerializeField] bool m_Enabled = true;
-
-		public bool enabled
-		{
-			get { return m_Enabled; }
-			set { m_Enabled = value; }
-		}
 	}
 
 	public sealed class BoxCollider : Collider

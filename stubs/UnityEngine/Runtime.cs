@@ -168,11 +168,6 @@ namespace UnityEngine
 			Application.Log(Convert.ToString(message, CultureInfo.InvariantCulture), LogType.Log);
 		}
 
-		public static void Log(object message, Object context)
-		{
-			Log(message);
-		}
-
 		public static void LogFormat(string format, params object[] args)
 		{
 			Log(string.Format(CultureInfo.InvariantCulture, format, args));
@@ -259,16 +254,6 @@ namespace UnityEngine
 	public struct LayerMask
 	{
 		public int value { get; set; }
-
-		public static implicit operator int(LayerMask mask)
-		{
-			return mask.value;
-		}
-
-		public static implicit operator LayerMask(int value)
-		{
-			return new LayerMask { value = value };
-		}
 	}
 }
 

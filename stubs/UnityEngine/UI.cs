@@ -53,11 +53,6 @@ namespace UnityEngine.Events
 			m_Listeners.Add(call);
 		}
 
-		public void RemoveListener(UnityAction call)
-		{
-			m_Listeners.Remove(call);
-		}
-
 		public void Invoke()
 		{
 			InvokeListeners();
@@ -69,11 +64,6 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction<T0> call)
 		{
 			m_Listeners.Add(call);
-		}
-
-		public void RemoveListener(UnityAction<T0> call)
-		{
-			m_Listeners.Remove(call);
 		}
 
 		public void Invoke(T0 arg0)
@@ -309,12 +299,11 @@ namespace UnityEngine.UI
 
 	public class ToggleGroup : UIBehaviour
 	{
-		[SerializeField] bool m_AllowSwitchOff;
+		[SerializeField] bool m_AllowSwitchOff = false;
 
 		public bool allowSwitchOff
 		{
 			get { return m_AllowSwitchOff; }
-			set { m_AllowSwitchOff = value; }
 		}
 
 		IEnumerable<Toggle> Toggles
