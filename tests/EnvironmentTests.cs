@@ -25,18 +25,19 @@ namespace Bird.Tests
 
 			Player.Click("Record");
 			Assert.False(record.interactable);
-			int silenceStart = m_Blocks.Count;
-			Player.Wait(0.4f);
-			Assert.Equal(0f, Peak(m_Blocks.Skip(silenceStart)));
-			Player.Wait(0.2f);
+			int fadeStart = m_Blocks.Count;
+			Player.Wait(0.6f);
+			// The mix fades to silence over the 0.5 s transition, then back to the environment's level over another.
+			Assert.True(Peak(m_Blocks.Skip(fadeStart + BlockAt(0.5)).Take(1)) < 0.01f);
 
 			Assert.False(Everyplay.IsRecording());
 			Assert.Contains("ANALYTICS: Recording Completed {}", m_Logs);
 			Assert.True(record.interactable);
 			Assert.NotNull(GameObject.Find("Recording UI/Record/Off"));
+			Player.Wait(0.5f);
 			int environmentStart = m_Blocks.Count;
 			Player.Wait(0.2f);
-			Assert.True(Peak(m_Blocks.Skip(environmentStart)) > 0.1f);
+			Assert.True(Peak(m_Blocks.Skip(environmentStart)) > 0.2f);
 		}
 
 		[Fact]

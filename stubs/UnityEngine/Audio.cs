@@ -207,15 +207,26 @@ namespace UnityEngine
 
 namespace UnityEngine.Audio
 {
-	// A snapshot sets the level of the whole mix; the last one transitioned to is in force at once.
+	// A snapshot sets the level of the whole mix; the mix moves to the last one transitioned to over its time, a block at a time.
 	public class AudioMixerSnapshot : Object
 	{
 		internal static AudioMixerSnapshot s_Current;
+		static float s_StartVolume;
+		static double s_StartTime;
+		static float s_Duration;
 
 		public float m_Volume = 1f;
 
+		internal static float Volume
+		{
+			get { return s_Current == null ? 1f : Mathf.Lerp(s_StartVolume, s_Current.m_Volume, s_Duration > 0f ? (float)((AudioSettings.dspTime - s_StartTime) / s_Duration) : 1f); }
+		}
+
 		public void TransitionTo(float timeToReach)
 		{
+			s_StartVolume = Volume;
+			s_StartTime = AudioSettings.dspTime;
+			s_Duration = timeToReach;
 			s_Current = this;
 		}
 	}

@@ -619,7 +619,7 @@ namespace UnityEngine
 
 		static float AudioMixerVolume(AudioSource source)
 		{
-			return Audio.AudioMixerSnapshot.s_Current == null ? 1f : Audio.AudioMixerSnapshot.s_Current.m_Volume;
+			return Audio.AudioMixerSnapshot.Volume;
 		}
 	}
 }
