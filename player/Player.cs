@@ -22,11 +22,6 @@ namespace Bird.Player
 			Scenes.Register();
 		}
 
-		public IReadOnlyList<float[]> Mix
-		{
-			get { return m_Mix; }
-		}
-
 		public void Start(string sceneName)
 		{
 			SceneTransitionManager.SharedTransitionManager.TransitionToScene(sceneName);

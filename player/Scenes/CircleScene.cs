@@ -45,7 +45,6 @@ namespace Bird.Player
 			CircleController controller = Assets.Object<CircleController>("Circle");
 			controller.m_Towers = towers;
 			controller.m_CameraController = cameraController;
-			controller.m_SharedMetronome.BeatsPerMinute = 120;
 			controller.m_SoundBanks = new SoundBank[towers.Length];
 			for (int i = 0; i < towers.Length; i++)
 			{

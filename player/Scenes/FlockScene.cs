@@ -30,8 +30,7 @@ namespace Bird.Player
 			EnvironmentScene.Build("Flock");
 
 			// A major pentatonic scale: two octaves on each grid, low on the left, high on the right.
-			MusicalScale scale = ScriptableObject.CreateInstance<MusicalScale>();
-			scale.m_Intervals = new[] { 2, 2, 3, 2, 3 };
+			MusicalScale scale = Assets.Scale(2, 2, 3, 2, 3);
 
 			FlyController controller = Assets.Object<FlyController>("Fly Controller");
 			controller.m_LeftMusicalGrid = Grid("Left Musical Grid", controller, camera, new Rect(0.05f, 0.2f, 0.4f, 0.7f), scale, NoteIdentifier.C4);

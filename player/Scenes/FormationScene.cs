@@ -22,7 +22,6 @@ namespace Bird.Player
 			Assets.EventSystem();
 
 			AudioController audioController = Assets.Object<AudioController>("Audio Controller");
-			audioController.m_Metronome.BeatsPerMinute = 120;
 			audioController.m_MusicalScale = Assets.Scale(2, 2, 3, 2, 3);
 			audioController.m_MusicalScaleRoot = NoteIdentifier.C4;
 

@@ -20,7 +20,6 @@ namespace WELSAVAN.Stepp
         }
 
         public SoundBank m_SoundBank;
-        [SerializeField] private int m_VoiceCount = kDefaultVoiceCount;
 
         private List<Voice> m_NotesInProgress = new List<Voice>();
         private Stack<Voice> m_AvailableVoices = new Stack<Voice>();
@@ -31,9 +30,9 @@ namespace WELSAVAN.Stepp
 
         public void Init()
         {
-            m_NotesInProgress = new List<Voice>(m_VoiceCount);
-            m_AvailableVoices = new Stack<Voice>(m_VoiceCount);
-            for (int i = 0; i < m_VoiceCount; i++)
+            m_NotesInProgress = new List<Voice>(kDefaultVoiceCount);
+            m_AvailableVoices = new Stack<Voice>(kDefaultVoiceCount);
+            for (int i = 0; i < kDefaultVoiceCount; i++)
             {
                 m_AvailableVoices.Push(new Voice());
             }
