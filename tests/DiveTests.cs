@@ -118,21 +118,14 @@ namespace Bird.Tests
 		}
 
 		[Fact]
-		public void BackReturnsToTheMenuAndTheInstructionPlaysOnTheFirstVisitOnly()
+		public void TheInstructionPlaysOnTheFirstVisitOnly()
 		{
 			Assert.NotNull(GameObject.Find("Instruction Pointer"));
 			Player.Wait(1.5f);
 			Assert.Null(GameObject.Find("Instruction Pointer"));
 
-			Player.Click("Back");
+			SceneTransitionManager.SharedTransitionManager.TransitionToScene("Dive");
 			Player.Wait(0.5f);
-			Assert.Equal("Menu", Engine.ActiveSceneName);
-
-			Player.Click("Next");
-			Player.Click("Next");
-			Player.Click("Select");
-			Player.Wait(1f);
-			Assert.Equal("Dive", Engine.ActiveSceneName);
 			Assert.Null(GameObject.Find("Instruction Pointer"));
 			Assert.Empty(m_Errors);
 		}

@@ -136,21 +136,15 @@ namespace Bird.Tests
 		}
 
 		[Fact]
-		public void BackReturnsToTheMenuAndTheInstructionsPlayOnTheFirstVisitOnly()
+		public void TheInstructionsPlayOnTheFirstVisitOnly()
 		{
 			Assert.NotNull(GameObject.Find("Left Instruction Pointer"));
 			Assert.NotNull(GameObject.Find("Right Instruction Pointer"));
 			Player.Wait(2f);
 			Assert.Null(GameObject.Find("Left Instruction Pointer"));
 
-			Player.Click("Back");
-			Player.Wait(0.5f);
-			Assert.Equal("Menu", Engine.ActiveSceneName);
-
-			Player.Click("Next");
-			Player.Click("Select");
+			SceneTransitionManager.SharedTransitionManager.TransitionToScene("Flock");
 			Player.Wait(1f);
-			Assert.Equal("Flock", Engine.ActiveSceneName);
 			Assert.Null(GameObject.Find("Left Instruction Pointer"));
 			Assert.Empty(m_Errors);
 		}

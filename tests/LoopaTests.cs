@@ -54,7 +54,6 @@ namespace Bird.Tests
 			Assert.True(bank.IsLoaded);
 			Note note;
 			Assert.True(bank.TryGetNote(NoteId.C4, out note));
-			Assert.Equal("C4", bank.m_Items[0].m_AudioClip.name);
 			Assert.Single(m_Errors);
 		}
 

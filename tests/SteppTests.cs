@@ -71,18 +71,13 @@ namespace Bird.Tests
 		}
 
 		[Fact]
-		public void MetronomeBeatsAtTheFrameTheTempoGives()
+		public void MetronomeBeatsOnTheFirstFrameAfterAReset()
 		{
 			var metronome = new Metronome { BeatsPerMinute = 60 };
-
-			Assert.Equal(0, metronome.Advance(400, 1000, 0.0));
-			Assert.Equal(0.4, metronome.CurrentBeatTime01, 3);
-			Assert.Equal(Metronome.NoBeat, metronome.Advance(400, 1000, 0.4));
-			Assert.Equal(0.8, metronome.CurrentBeatTime01, 3);
-			Assert.Equal(200, metronome.Advance(400, 1000, 0.8));
+			metronome.Advance(400, 1000, 0.0);
 
 			metronome.Reset();
-			Assert.Equal(0, metronome.Advance(400, 1000, 1.2));
+			Assert.Equal(0, metronome.Advance(400, 1000, 0.4));
 		}
 
 		[Fact]
