@@ -185,8 +185,10 @@ namespace Bird.Player
 					exit = Math.Abs(start) > halfSize ? float.NegativeInfinity : exit;
 					continue;
 				}
-				enter = Math.Max(enter, Math.Min((-halfSize - start) / step, (halfSize - start) / step));
-				exit = Math.Min(exit, Math.Max((-halfSize - start) / step, (halfSize - start) / step));
+				float near = (-halfSize - start) / step;
+				float far = (halfSize - start) / step;
+				enter = Math.Max(enter, Math.Min(near, far));
+				exit = Math.Min(exit, Math.Max(near, far));
 			}
 			worldPosition = origin + forward * enter;
 			return enter <= exit;

@@ -615,7 +615,7 @@ namespace UnityEngine
 							Send(behaviour, "OnAudioFilterRead", block, kChannelCount);
 						}
 					}
-					float volume = source.volume * AudioMixerVolume(source);
+					float volume = source.volume * Audio.AudioMixerSnapshot.Volume;
 					for (int i = 0; i < mix.Length; i++)
 					{
 						mix[i] += block[i] * volume;
@@ -624,11 +624,6 @@ namespace UnityEngine
 				s_RenderedFrames += kBlockFrameCount;
 				AudioBlockMixed?.Invoke(mix);
 			}
-		}
-
-		static float AudioMixerVolume(AudioSource source)
-		{
-			return Audio.AudioMixerSnapshot.Volume;
 		}
 	}
 }
