@@ -51,6 +51,12 @@ namespace Bird.Tests
 			return blocks.SelectMany(b => b).Select(Mathf.Abs).DefaultIfEmpty(0f).Max();
 		}
 
+		// One channel of the mix: 0 left, 1 right.
+		protected static float[] Channel(IEnumerable<float[]> blocks, int channel)
+		{
+			return blocks.SelectMany(b => b.Where((sample, i) => i % Engine.kChannelCount == channel)).ToArray();
+		}
+
 		// The index of the block that holds a moment of the mix.
 		protected static int BlockAt(double seconds)
 		{

@@ -28,7 +28,7 @@ namespace Bird.Tests
 		// The pitch of the left channel: two zero crossings a period.
 		static float Pitch(IEnumerable<float[]> blocks)
 		{
-			float[] left = blocks.SelectMany(b => b.Where((sample, i) => i % 2 == 0)).ToArray();
+			float[] left = Channel(blocks, 0);
 			int[] crossings = Enumerable.Range(1, left.Length - 1).Where(i => (left[i - 1] < 0f) != (left[i] < 0f)).ToArray();
 			return (crossings.Length - 1) * Engine.kSampleRate / (2f * (crossings.Last() - crossings.First()));
 		}

@@ -55,9 +55,8 @@ namespace Bird.Tests
 			loopa.NoteOff(NoteId.C4);
 			RunSeconds(1.5f);
 
-			float[] samples = m_Blocks.SelectMany(b => b).ToArray();
-			float[] left = samples.Where((sample, i) => i % 2 == 0).ToArray();
-			Assert.Equal(left, samples.Where((sample, i) => i % 2 == 1));
+			float[] left = Channel(m_Blocks, 0);
+			Assert.Equal(left, Channel(m_Blocks, 1));
 			int start = System.Array.FindIndex(left, sample => sample > 0f);
 			int held = System.Array.FindIndex(left, start, sample => sample >= 0.9f * 0.5f);
 			int release = Enumerable.Range(held, left.Length - held).First(i => left[i] < left[i - 1]);
