@@ -43,6 +43,55 @@ namespace Bird.Tests
 			return Object.FindObjectsOfType<Circle.Bird>().Count(b => b.m_SelectedContent.activeSelf);
 		}
 
+		sealed class Columns : MonoBehaviour, ICirclingInputDataSource, ICirclingInputResponder
+		{
+			public readonly List<string> m_Calls = new List<string>();
+
+			public int NumberOfColumns()
+			{
+				return 4;
+			}
+
+			public void OnColumnSelected(int column)
+			{
+				m_Calls.Add("selected " + column);
+			}
+
+			public void OnColumnMoved(int column, Vector3 delta)
+			{
+			}
+
+			public void OnColumnDeselected(int column)
+			{
+				m_Calls.Add("deselected " + column);
+			}
+		}
+
+		[Fact]
+		public void CirclingInputDeselectsAColumnPressedAndReleasedWithinAFrame()
+		{
+			Player.Wait(0.05f);
+			var gameObject = new GameObject("Circling Input");
+			gameObject.SetActive(false);
+			Columns columns = gameObject.AddComponent<Columns>();
+			CirclingInput input = gameObject.AddComponent<CirclingInput>();
+			input.m_Camera = Camera.main;
+			input.m_ViewportRect = new Rect(0f, 0f, 1f, 1f);
+			input.m_DataSourceObject = gameObject;
+			input.m_ResponderObject = gameObject;
+			gameObject.SetActive(true);
+
+			for (int click = 0; click < 2; click++)
+			{
+				Engine.SetMouse(new Vector2(1000f, 360f), true);
+				Engine.SetMouse(new Vector2(1000f, 360f), false);
+				Engine.RunFrame();
+			}
+
+			Assert.Equal(new[] { "selected 3", "deselected 3", "selected 3", "deselected 3" }, columns.m_Calls);
+			Assert.Empty(m_Errors);
+		}
+
 		[Fact]
 		public void TowersPlayOnceTheSoundBanksLoadAndEachFlockTurnsOnceASequence()
 		{

@@ -118,6 +118,24 @@ namespace Bird.Tests
 		}
 
 		[Fact]
+		public void APressWithTheMouseOverTheUIMakesNoNestAndAPressReleasedWithinAFrameMakesOne()
+		{
+			Player.Pointer("down", UnityEngine.EventSystems.PointerInputModule.kMouseLeftId, "ClearAll", kCell21);
+			Press(kCell21);
+			Player.Pointer("up", UnityEngine.EventSystems.PointerInputModule.kMouseLeftId, "ClearAll", kCell21);
+			Player.Wait(0.8f);
+			Assert.False(IsActive(NestAt(2, 1)));
+
+			Engine.SetMouse(kCell21, true);
+			Engine.SetMouse(kCell21, false);
+			Engine.RunFrame();
+			Press(kCell00);
+			Player.Wait(0.8f);
+			Assert.True(IsActive(NestAt(2, 1)) && IsActive(NestAt(0, 0)));
+			Assert.Empty(m_Errors);
+		}
+
+		[Fact]
 		public void TheInstructionPlaysOnTheFirstVisitOnly()
 		{
 			Assert.NotNull(GameObject.Find("Instruction Pointer"));

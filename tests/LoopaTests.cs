@@ -65,6 +65,29 @@ namespace Bird.Tests
 			Assert.InRange((faded - release) / (float)Engine.kSampleRate, 0.98f, 0.99f);
 		}
 
+		// A rising clip of 0.1 s at 44100 Hz, looped from its middle to its last frame: past its end the note plays the
+		// loop's frames only, never the clip's first half, and reads no frame beyond the clip.
+		[Fact]
+		public void ALoopRepeatsFromItsStartFrameToItsEndFrame()
+		{
+			int frames = 4410;
+			AudioClip ramp = AudioClip.Create("Ramp", frames, 1, 44100, false);
+			ramp.SetData(Enumerable.Range(0, frames).Select(i => 0.5f * (i + 1) / frames).ToArray(), 0);
+			SoundBank bank = Bank(ramp);
+			bank.m_Items[0].m_AudioClipLoopIndices = new LoopIndices(frames / 2, frames);
+			Loopa loopa = new GameObject("Synth").AddComponent<Loopa>();
+			loopa.SoundBank = bank;
+			loopa.EnvelopeSettings = new EnvelopeSettings { m_AttackDurationMS = 1f };
+			RunSeconds(0.1f);
+
+			loopa.NoteOn(NoteId.C4);
+			int start = m_Blocks.Count;
+			RunSeconds(0.5f);
+
+			Assert.Empty(m_Errors);
+			Assert.InRange(Channel(m_Blocks.Skip(start + BlockAt(0.15)), 0).Min(), 0.24f, 0.26f);
+		}
+
 		[Fact]
 		public void SoundBankLoadsThroughACoroutineAndSkipsADuplicateNote()
 		{

@@ -41,6 +41,17 @@ namespace Bird.Tests
 		}
 
 		[Fact]
+		public void TheSunTurnsAtItsSpeed()
+		{
+			Transform sun = GameObject.Find("Sun").transform;
+			Vector3 from = sun.rotation * Vector3.right;
+			Player.Wait(1f);
+
+			// 10 degrees a second, give or take its variance of 2.
+			Assert.InRange(Vector3.Angle(from, sun.rotation * Vector3.right), 8f, 12f);
+		}
+
+		[Fact]
 		public void SelectingPostsTheEnvironmentAndTransitionsToIt()
 		{
 			Engine.RegisterScene("Flock", () => new GameObject("Flock Scene"));

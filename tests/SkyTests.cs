@@ -90,9 +90,27 @@ namespace Bird.Tests
 			Draw(300, 400, 330, 400);
 			Player.Wait(0.5f);
 			Assert.Empty(Object.FindObjectsOfType<PathLine>());
+
+			// Nor does a press while the mouse is over a UI element, such as a bird's toggle.
+			Player.Pointer("down", UnityEngine.EventSystems.PointerInputModule.kMouseLeftId, "Birds/1", new Vector2(300f, 400f));
+			Draw(300, 400, 500, 400);
+			Player.Pointer("up", UnityEngine.EventSystems.PointerInputModule.kMouseLeftId, "Birds/1", new Vector2(300f, 400f));
+			Player.Wait(0.5f);
+			Assert.Empty(Object.FindObjectsOfType<PathLine>());
 			Assert.Empty(Object.FindObjectsOfType<PathSegmentBoundary>());
 			Assert.False(Birds[0].HasPath || Birds[0].m_StepSequencer.IsPlaying);
 			Assert.Empty(m_Errors);
+		}
+
+		[Fact]
+		public void TheSegmentBeingDrawnEndsAtThePointer()
+		{
+			m_Player.Execute("mouse down 300 400");
+			m_Player.Execute("mouse drag 340 420");
+
+			PathLine segment = Birds[0].m_PathSegmentRenderer.GetComponentsInChildren<PathLine>().Single();
+			Vector3 pointer = Camera.main.ScreenToWorldPoint(new Vector3(340f, 420f, 10f));
+			Assert.True(Vector3.Distance(pointer, segment.m_PathEnd.transform.position) < 0.01f);
 		}
 
 		[Fact]
@@ -118,6 +136,9 @@ namespace Bird.Tests
 			DrawBird bird = Birds[0];
 			Player.Click("Playback");
 			Assert.False(bird.m_StepSequencer.IsPlaying || bird.m_ModelContainer.activeSelf);
+			// The bird flies on to its path's end, and then follows it no more.
+			Player.Wait(2f);
+			Assert.False(bird.m_PathFollower.IsFollowingPath);
 			Player.Click("Playback");
 			Assert.True(bird.m_StepSequencer.IsPlaying);
 
@@ -128,6 +149,14 @@ namespace Bird.Tests
 				Assert.Equal(beats, bird.BeatDenominator);
 				Assert.Equal("Beats " + beats, beatDivision.sprite.name);
 			}
+
+			// A change while the bird flies jumps it to its next curve; the jump ends in its time.
+			Player.Wait(1f);
+			Assert.True(bird.m_PathFollower.IsFollowingPath);
+			Player.Click("BeatDivision");
+			Assert.True(bird.m_PathJumpAnimationRoutine.IsRunning);
+			Player.Wait(0.5f);
+			Assert.False(bird.m_PathJumpAnimationRoutine.IsRunning);
 			Assert.Empty(m_Errors);
 		}
 

@@ -50,6 +50,25 @@ namespace Bird.Tests
 		}
 
 		[Fact]
+		public void ASequencerPlayingWithoutASoundBankStaysSilent()
+		{
+			var steps = new List<int>();
+			StepSequencer sequencer = Sequencer(Bank(Item(NoteId.C4, Tone("C4", 0.1f))), 4, steps);
+			sequencer.AddNoteAtStep(NoteId.C4, 0);
+			sequencer.Play();
+			RunSeconds(0.2f);
+
+			sequencer.SoundBank = null;
+			int start = m_Blocks.Count;
+			RunSeconds(2.2f);
+
+			Assert.Null(sequencer.SoundBank);
+			Assert.Equal(new[] { 0, 1, 2, 3, 0 }, steps);
+			Assert.Equal(0f, Peak(m_Blocks.Skip(start)));
+			Assert.Empty(m_Errors);
+		}
+
+		[Fact]
 		public void SharedMetronomeGivesEverySequencerTheSameBeats()
 		{
 			var metronome = new Metronome();

@@ -136,8 +136,9 @@ namespace UnityEngine
 
 		public static void SetMouse(Vector2 position, bool held)
 		{
-			s_MouseDown = held && !s_MouseHeld;
-			s_MouseUp = !held && s_MouseHeld;
+			// A press and a release before the next frame are both reported in it, as Unity does.
+			s_MouseDown |= held && !s_MouseHeld;
+			s_MouseUp |= !held && s_MouseHeld;
 			s_MouseHeld = held;
 			s_MousePosition = position;
 		}

@@ -83,6 +83,12 @@ namespace UnityEngine.EventSystems
 	{
 	}
 
+	public abstract class PointerInputModule : UIBehaviour
+	{
+		// The pointer id the event system gives the left mouse button.
+		public const int kMouseLeftId = -1;
+	}
+
 	public struct RaycastResult
 	{
 		public GameObject gameObject { get; set; }

@@ -61,11 +61,12 @@ namespace Bird.Draw {
 				const int pointerId = 0;
 
 				if (Input.GetMouseButtonDown(pointerId)) {
-					HandleInputBegan(Input.mousePosition, pointerId);
+					HandleInputBegan(Input.mousePosition, PointerInputModule.kMouseLeftId);
 				} else if (Input.GetMouseButton(pointerId)) {
-					HandleInputMoved(Input.mousePosition, pointerId);
-				} else if (Input.GetMouseButtonUp(pointerId)) {
-					HandleInputEnded(pointerId);
+					HandleInputMoved(Input.mousePosition, PointerInputModule.kMouseLeftId);
+				}
+				if (Input.GetMouseButtonUp(pointerId)) {
+					HandleInputEnded(PointerInputModule.kMouseLeftId);
 				}
 			}
 		}

@@ -96,7 +96,7 @@ namespace WELSAVAN.Stepp
                     return;
                 }
                 
-                if (Application.isPlaying && m_IsPlaying)
+                if (Application.isPlaying && m_IsPlaying && newSoundBank != null)
                 {
                     newSoundBank.Load(this, () => m_Instrument.m_SoundBank = newSoundBank);
                 }

@@ -105,7 +105,8 @@ namespace Bird.Flow {
 						UpdatePath(point);
 					}
 
-				} else if (Input.GetMouseButtonUp(pointerId)) {
+				}
+				if (Input.GetMouseButtonUp(pointerId)) {
                     var point = ScreenToWorldPoint(Input.mousePosition);
 					if (IsPositionValidForPath(point)) {
 						UpdatePath(point);

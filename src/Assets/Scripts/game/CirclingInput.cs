@@ -111,7 +111,8 @@ namespace Bird.Circle {
 							m_Responder.OnColumnMoved(column, delta);
 						}
 					}
-				} else if (Input.GetMouseButtonUp(pointerId)) {
+				}
+				if (Input.GetMouseButtonUp(pointerId)) {
 					if (m_SelectedIndices.TryGetValue(pointerId, out int column)) {
 						m_SelectedIndices.Remove(pointerId);
 						if (m_Responder != null) {

@@ -82,7 +82,7 @@ namespace Bird.Flow
 					Vector3 worldPoint = m_WorldCamera.ScreenToWorldPoint(screenPoint);
 					m_Responder.OnTouchBegan(worldPoint);
 				}
-				else if (Input.GetMouseButtonUp(mouseButtonIndex))
+				if (Input.GetMouseButtonUp(mouseButtonIndex))
 				{
 					Vector3 screenPoint = Input.mousePosition;
 					float distanceToSimulation = (transform.position - m_WorldCamera.transform.position).magnitude;

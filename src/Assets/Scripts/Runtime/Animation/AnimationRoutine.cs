@@ -42,6 +42,8 @@ namespace Bird
 				timeElapsed += Time.deltaTime;
 			}
 
+			m_Routine = null;
+
 			if( OnComplete != null )
 			{
 				OnComplete();

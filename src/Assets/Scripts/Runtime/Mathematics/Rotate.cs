@@ -32,7 +32,7 @@ public class Rotate : MonoBehaviour {
 	void Update () 
 	{
         //  % of randomness 
-		float speed = m_Speed + Random.Range(m_Speed - m_SpeedVariance, m_Speed + m_SpeedVariance); 
+		float speed = m_Speed + Random.Range(-m_SpeedVariance, m_SpeedVariance); 
         transform.Rotate(m_Direction * speed * Time.deltaTime);
 
 	}

@@ -111,18 +111,19 @@ namespace Bird.Dive
 			else
 			{
 				int kMouseButtonLeft = 0;
+				int kMousePointerId = UnityEngine.EventSystems.PointerInputModule.kMouseLeftId;
 
 				if (Input.GetMouseButtonDown(kMouseButtonLeft))
 				{
-					HandleInputBegan(Input.mousePosition, kMouseButtonLeft);
+					HandleInputBegan(Input.mousePosition, kMousePointerId);
 				}
 				else if (Input.GetMouseButton(kMouseButtonLeft))
 				{
-					HandleInputMoved(Input.mousePosition, kMouseButtonLeft);
+					HandleInputMoved(Input.mousePosition, kMousePointerId);
 				}
-				else if (Input.GetMouseButtonUp(kMouseButtonLeft))
+				if (Input.GetMouseButtonUp(kMouseButtonLeft))
 				{
-					HandleInputEnded(kMouseButtonLeft);
+					HandleInputEnded(kMousePointerId);
 				}
 			}
 

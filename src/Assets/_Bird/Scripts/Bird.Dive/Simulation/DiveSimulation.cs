@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 using WELSAVAN.Stepp;
 
 namespace Bird.Dive {
@@ -53,15 +54,15 @@ namespace Bird.Dive {
 		[Header("Misc.")]
 		public Camera m_Camera;
 		private int m_OutputSampleRate;
-		private Queue<SpawnerInstruction> m_InstructionQueue;
+		private ConcurrentQueue<SpawnerInstruction> m_InstructionQueue;
 		public event System.Action<Spawner> OnSpawnerCreated;
 		public event System.Action<Actor> OnActorCreated;
 		public event System.Action<Spawner> OnSpawnerDestroyed;
 		public event System.Action<Actor> OnActorDestroyed;
 		public event System.Action<Spawner> OnSpawnerBeat;
-		private Queue<System.Object> m_EventsCreateQueue;
-		private Queue<System.Object> m_EventsDestroyQueue;
-		private Queue<System.Object> m_EventsBeatQueue;
+		private ConcurrentQueue<System.Object> m_EventsCreateQueue;
+		private ConcurrentQueue<System.Object> m_EventsDestroyQueue;
+		private ConcurrentQueue<System.Object> m_EventsBeatQueue;
 		private SimulationTime m_SimulationTime = new SimulationTime();
 
 		private void Awake() {
@@ -73,7 +74,7 @@ namespace Bird.Dive {
 		}
 
 		private void Init() {
-			m_InstructionQueue = new Queue<SpawnerInstruction>(16);
+			m_InstructionQueue = new ConcurrentQueue<SpawnerInstruction>();
 			
 			m_OutputSampleRate = AudioSettings.outputSampleRate;
 
@@ -83,10 +84,9 @@ namespace Bird.Dive {
 			m_ActorReusePool = new ReusePool<Actor>(m_MaximumNumberOfActors);
 			m_Actors = new List<Actor>(m_MaximumNumberOfActors);
 
-			m_EventsCreateQueue = new Queue<System.Object>(16);
-			m_EventsDestroyQueue = new Queue<System.Object>(16);
-			int cellCount = m_GridInput.m_NumberOfColumns * m_GridInput.m_NumberOfRows;
-			m_EventsBeatQueue = new Queue<System.Object>(cellCount);
+			m_EventsCreateQueue = new ConcurrentQueue<System.Object>();
+			m_EventsDestroyQueue = new ConcurrentQueue<System.Object>();
+			m_EventsBeatQueue = new ConcurrentQueue<System.Object>();
 
 			m_Instrument = new Instrument();
 			m_Instrument.Init();
@@ -128,19 +128,23 @@ namespace Bird.Dive {
 
 		private void au_ProcessInstructionQueue() {
 			while (m_InstructionQueue.Count > 0) {
-				SpawnerInstruction instruction = m_InstructionQueue.Dequeue();
+				m_InstructionQueue.TryDequeue(out SpawnerInstruction instruction);
 				if (instruction.m_Create) {
 					var prototype = instruction.m_Spawner;
 					var instance = m_SpawnerReusePool.Use();
 					if (instance != null) {
 						instance.ConfigureWithPrototype(prototype);
-						m_Spawners.Add(instance);
+						lock (m_Spawners) {
+							m_Spawners.Add(instance);
+						}
 						m_EventsCreateQueue.Enqueue(instance);
 					}
 				}
 				else {
 					var instance = instruction.m_Spawner;
-					m_Spawners.Remove(instance);
+					lock (m_Spawners) {
+						m_Spawners.Remove(instance);
+					}
 					m_SpawnerReusePool.Return(instance);
 					m_EventsDestroyQueue.Enqueue(instance);
 				}
@@ -162,9 +166,11 @@ namespace Bird.Dive {
 		}
 
 		public void ClearAllSpawners() {
-			foreach (Spawner spawner in m_Spawners) {
-				var instruction = new SpawnerInstruction(spawner, false);
-				m_InstructionQueue.Enqueue(instruction);
+			lock (m_Spawners) {
+				foreach (Spawner spawner in m_Spawners) {
+					var instruction = new SpawnerInstruction(spawner, false);
+					m_InstructionQueue.Enqueue(instruction);
+				}
 			}
 		}
 
@@ -187,11 +193,15 @@ namespace Bird.Dive {
 		}
 
 		public bool SpawnerExistsAtIndex(Index2D index) {
-			return m_Spawners.Exists((s) => s.m_Index.IsEqualToIndex(index));
+			lock (m_Spawners) {
+				return m_Spawners.Exists((s) => s.m_Index.IsEqualToIndex(index));
+			}
 		}
 
 		public bool TryGetSpawnerAtIndex(Index2D index, out Spawner spawner) {
-			spawner = m_Spawners.Find((s) => s.m_Index.IsEqualToIndex(index));
+			lock (m_Spawners) {
+				spawner = m_Spawners.Find((s) => s.m_Index.IsEqualToIndex(index));
+			}
 			return spawner != null;
 		}
 
@@ -224,7 +234,7 @@ namespace Bird.Dive {
 		private void DispatchEvents() {
 			
 			while (m_EventsCreateQueue.Count > 0) {
-				System.Object obj = m_EventsCreateQueue.Dequeue();
+				m_EventsCreateQueue.TryDequeue(out System.Object obj);
 				if (obj is Spawner) {
 					Spawner spawner = (Spawner)obj;
 					OnSpawnerCreated?.Invoke(spawner);
@@ -238,12 +248,12 @@ namespace Bird.Dive {
 				}
 			}
 			while (m_EventsBeatQueue.Count > 0) {
-				System.Object obj = m_EventsBeatQueue.Dequeue();
+				m_EventsBeatQueue.TryDequeue(out System.Object obj);
 				var spawner = obj as Spawner;
 				OnSpawnerBeat?.Invoke(spawner);
 			}
 			while (m_EventsDestroyQueue.Count > 0) {
-				System.Object obj = m_EventsDestroyQueue.Dequeue();
+				m_EventsDestroyQueue.TryDequeue(out System.Object obj);
 				if (obj is Spawner) {
 					Spawner spawner = (Spawner)obj;
 					OnSpawnerDestroyed?.Invoke(spawner);

@@ -59,11 +59,18 @@ namespace WELSAVAN.Loopa
 					float m_DataFrame = dataOffset + (outputFrame - bufferFrameOffset) * sampleRateRatio;
 
 					// loop
-					m_DataFrame = m_DataFrame % m_LoopIndices.m_EndFrame;
+					if (m_DataFrame >= m_LoopIndices.m_EndFrame)
+					{
+						m_DataFrame = m_LoopIndices.m_StartFrame + (m_DataFrame - m_LoopIndices.m_StartFrame) % (m_LoopIndices.m_EndFrame - m_LoopIndices.m_StartFrame);
+					}
 
 					// interpolate
 					int floorFrame = Mathf.FloorToInt(m_DataFrame);
 					int ceilFrame = Mathf.CeilToInt(m_DataFrame);
+					if (ceilFrame >= m_LoopIndices.m_EndFrame)
+					{
+						ceilFrame = m_LoopIndices.m_StartFrame;
+					}
 
 					int floorSample = floorFrame * m_ChannelCount + channelOffset;
 					int ceilSample = ceilFrame * m_ChannelCount + channelOffset;

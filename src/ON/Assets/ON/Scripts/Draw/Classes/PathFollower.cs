@@ -56,6 +56,8 @@ namespace Bird.Draw
                 m_CurrentCurveIndex = i;
                 yield return FollowCurveRoutine(curve, nextCurve, i, OnUpdate);
             }
+
+            m_FollowPathRoutine = null;
         }
 
         public void Stop()

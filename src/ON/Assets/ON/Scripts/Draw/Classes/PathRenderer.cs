@@ -45,6 +45,7 @@ namespace Bird.Draw
             Vector3 initialCurveDirection = BezierCurve.DirectionAtStartOfCurve(curve);
             pathLine.AssetFaceDirection(initialCurveDirection);
             pathLine.StraightLineOverCurve(curve);
+            pathLine.m_PathEnd.transform.position = curve.m_End;
         }
 
         public void ResetPath(bool animated = false)
