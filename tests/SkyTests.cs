@@ -109,7 +109,7 @@ namespace Bird.Tests
 			m_Player.Execute("mouse drag 340 420");
 
 			PathLine segment = Birds[0].m_PathSegmentRenderer.GetComponentsInChildren<PathLine>().Single();
-			Vector3 pointer = Camera.main.ScreenToWorldPoint(new Vector3(340f, 420f, 10f));
+			Vector3 pointer = Camera.main.ScreenToWorldPoint(new Vector3(340f, 420f, Object.FindObjectOfType<PathDrawer>().m_PathZOffset));
 			Assert.True(Vector3.Distance(pointer, segment.m_PathEnd.transform.position) < 0.01f);
 		}
 
