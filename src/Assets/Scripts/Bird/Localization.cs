@@ -9,25 +9,25 @@ namespace Bird
     {
         public static string CurrentSupportedLanguageIdentifier()
         {
-            string identifer = "en";
+            string identifier = "en";
 
             switch (Application.systemLanguage)
             {
                 case SystemLanguage.ChineseSimplified:
                 case SystemLanguage.Chinese:
                 {
-                    identifer = "zh-Hans";
+                    identifier = "zh-Hans";
                     break;
                 }
 
                 case SystemLanguage.Japanese:
                 {
-                    identifer = "jp";
+                    identifier = "jp";
                     break;
                 }
             }
 
-            return identifer;
+            return identifier;
         }
     }
 

@@ -100,8 +100,8 @@ namespace Bird.Circle {
 				return false;
 			}
 
-			float fraction = m_WorldBounds.size.y / (m_MaximumHeight - kMinimumHeight) * (height + 1);
-			bird.SetHeight(height, fraction);
+			float worldHeight = m_WorldBounds.size.y / (m_MaximumHeight - kMinimumHeight) * (height + 1);
+			bird.SetHeight(height, worldHeight);
 
 			return true;
 		}

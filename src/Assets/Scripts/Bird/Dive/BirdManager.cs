@@ -24,7 +24,7 @@ namespace Bird.Dive
 		public void DestroyBirdForActor(Actor actor)
 		{
 			Bird bird = null;
-			int indexOfBird = BirdWithActor(actor, out bird);
+			int indexOfBird = IndexOfBirdWithActor(actor, out bird);
 
 			if (bird != null)
 			{
@@ -38,7 +38,7 @@ namespace Bird.Dive
 		}
 
 		// Helper
-		int BirdWithActor(Actor actor, out Bird bird)
+		int IndexOfBirdWithActor(Actor actor, out Bird bird)
 		{
 			for (int i = 0; i < m_Birds.Count; i++)
 			{

@@ -185,9 +185,9 @@ namespace Bird.Draw
 
 		// Step Sequencer
 
-		public void InitStepSequencer(Metronome metronome, SoundBank soundbank, int beatsPerStep) {
+		public void InitStepSequencer(Metronome metronome, SoundBank soundBank, int beatsPerStep) {
 			m_StepSequencer.ShareMetronome (metronome);
-			m_StepSequencer.SoundBank = soundbank;
+			m_StepSequencer.SoundBank = soundBank;
 			BeatDenominator = beatsPerStep;
 		}
 

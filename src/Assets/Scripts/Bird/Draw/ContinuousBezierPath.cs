@@ -7,7 +7,7 @@ namespace Bird.Draw
 		private List<BezierCurve> m_Curves;
 		public Vector3 m_Origin;
 
-		private float m_ControlPoint01 = 0.25f;
+		private float m_ControlPointLength01 = 0.25f;
 		private float m_MinimumControlPointLength = 8f;
 		private float m_MaximumControlPointLength = 10f;
 
@@ -102,7 +102,7 @@ namespace Bird.Draw
 
 		private Vector3 ControlPointPosition(Vector3 point, Vector3 otherPoint, Vector3 directionToOther, Vector3 directionToControlPoint) {
 			var angle = Vector3.Angle (directionToOther, directionToControlPoint) * Mathf.Deg2Rad;
-			var desiredLength = (otherPoint - point).magnitude * m_ControlPoint01;
+			var desiredLength = (otherPoint - point).magnitude * m_ControlPointLength01;
 			var controlPointOffset = Mathf.Clamp(desiredLength / Mathf.Cos(angle), m_MinimumControlPointLength, m_MaximumControlPointLength);
 			var controlPoint = point + (directionToControlPoint * controlPointOffset);
 

@@ -58,14 +58,14 @@ namespace Bird.Draw {
 					}
 				}
 			} else {
-				const int pointerId = 0;
+				const int leftMouseButton = 0;
 
-				if (Input.GetMouseButtonDown(pointerId)) {
+				if (Input.GetMouseButtonDown(leftMouseButton)) {
 					HandleInputBegan(Input.mousePosition, PointerInputModule.kMouseLeftId);
-				} else if (Input.GetMouseButton(pointerId)) {
+				} else if (Input.GetMouseButton(leftMouseButton)) {
 					HandleInputMoved(Input.mousePosition, PointerInputModule.kMouseLeftId);
 				}
-				if (Input.GetMouseButtonUp(pointerId)) {
+				if (Input.GetMouseButtonUp(leftMouseButton)) {
 					HandleInputEnded(PointerInputModule.kMouseLeftId);
 				}
 			}

@@ -72,10 +72,10 @@ namespace Bird.Draw
 
         private IEnumerator FollowCurveRoutine(BezierCurve curve, BezierCurve nextCurve, int curveIndex, System.Action<float, int> OnUpdate)
         {
-            float elapsedtime = 0;
-            while (elapsedtime <= m_StepDuration)
+            float elapsedTime = 0;
+            while (elapsedTime <= m_StepDuration)
             {
-                float progress01 = elapsedtime / m_StepDuration;
+                float progress01 = elapsedTime / m_StepDuration;
                 m_TargetTransform.position = curve.Evaluate(progress01);
 
                 // Update rotation
@@ -125,7 +125,7 @@ namespace Bird.Draw
                 }
 
                 yield return null;
-                elapsedtime += Time.deltaTime;
+                elapsedTime += Time.deltaTime;
             }
 
             // Ensure we settle at the end point

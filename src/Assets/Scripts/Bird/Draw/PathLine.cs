@@ -68,9 +68,9 @@ namespace Bird.Draw
 
             if (m_LinePadding > 0f)
             {
-                Vector3 normal = (curve.m_End - curve.m_Start).normalized;
-                startPoint = startPoint + normal * m_LinePadding;
-                endPoint = endPoint - normal * m_LinePadding;
+                Vector3 direction = (curve.m_End - curve.m_Start).normalized;
+                startPoint = startPoint + direction * m_LinePadding;
+                endPoint = endPoint - direction * m_LinePadding;
             }
 
             newPositions[0] = startPoint;

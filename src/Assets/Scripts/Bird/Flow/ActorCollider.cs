@@ -21,10 +21,10 @@ namespace Bird.Flow {
 		}
 
 		List<Actor> m_CollidedActors;
-		const int m_CollidedActorsPreallocationCount = 4;
+		const int kCollidedActorsPreallocationCount = 4;
 
 		private void Awake() {
-			m_CollidedActors = new List<Actor>(m_CollidedActorsPreallocationCount);
+			m_CollidedActors = new List<Actor>(kCollidedActorsPreallocationCount);
 			Position = transform.position;
         }
 
@@ -58,8 +58,8 @@ namespace Bird.Flow {
 
         private bool IsPointWithinRadiusSquared(Vector3 point, float radiusSquared) {
             var toPoint = point - m_Position;
-            var distance = toPoint.sqrMagnitude;
-            return distance <= radiusSquared + m_RadiusSquared;
+            var sqrDistance = toPoint.sqrMagnitude;
+            return sqrDistance <= radiusSquared + m_RadiusSquared;
         }
 
         private void OnDrawGizmosSelected() {

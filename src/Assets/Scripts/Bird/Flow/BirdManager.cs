@@ -22,8 +22,8 @@ namespace Bird.Flow {
         }
 
         public void OnActorPathSet(Actor actor) {
-            int fount = m_Birds.Count(b => b.m_Actor.Equals(actor));
-			if (fount == 0) {
+            int birdsForActor = m_Birds.Count(b => b.m_Actor.Equals(actor));
+			if (birdsForActor == 0) {
 				InstantiateBird(actor);
 			}
         }

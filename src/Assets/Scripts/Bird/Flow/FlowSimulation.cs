@@ -232,14 +232,14 @@ namespace Bird.Flow
 		{
 			float cameraDistance = (transform.position - m_Camera.transform.position).magnitude;
 
-			Vector3 pointVp = new Vector3(0.0f, 0.0f, cameraDistance);
-			Vector3 point = m_Camera.ViewportToWorldPoint(pointVp);
+			Vector3 lowerLeftViewport = new Vector3(0.0f, 0.0f, cameraDistance);
+			Vector3 lowerLeftWorld = m_Camera.ViewportToWorldPoint(lowerLeftViewport);
 
-			Vector3 pointUrVp = new Vector3(1.0f, 1.0f, cameraDistance);
-			Vector3 pointURWorld = m_Camera.ViewportToWorldPoint(pointUrVp);
+			Vector3 upperRightViewport = new Vector3(1.0f, 1.0f, cameraDistance);
+			Vector3 upperRightWorld = m_Camera.ViewportToWorldPoint(upperRightViewport);
 
-			Vector3 size = pointURWorld - point;
-			Rect rect = new Rect(point, size);
+			Vector3 size = upperRightWorld - lowerLeftWorld;
+			Rect rect = new Rect(lowerLeftWorld, size);
 			return rect;
 		}
 

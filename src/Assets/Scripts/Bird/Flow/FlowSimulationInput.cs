@@ -24,14 +24,14 @@ namespace Bird.Flow
 			}
 
 			{
-				EventSystem es = EventSystem.current;
-				if (es != null)
+				EventSystem eventSystem = EventSystem.current;
+				if (eventSystem != null)
 				{
-					GameObject selectedGameObject = es.currentSelectedGameObject;
+					GameObject selectedGameObject = eventSystem.currentSelectedGameObject;
 					if (selectedGameObject != null)
 					{
-						int affectedLayer = 1 << selectedGameObject.layer;
-						if ((affectedLayer & m_BlockingLayer.value) != 0)
+						int selectedLayerMask = 1 << selectedGameObject.layer;
+						if ((selectedLayerMask & m_BlockingLayer.value) != 0)
 						{
 							Debug.Log("Touched blocking layer.");
 							return;
@@ -59,12 +59,12 @@ namespace Bird.Flow
 
 						case TouchPhase.Ended:
 						case TouchPhase.Canceled:
-							Vector3 screenPoint2 = touch.position;
+							Vector3 endedScreenPoint = touch.position;
 							float distance = (transform.position - m_WorldCamera.transform.position).magnitude;
-							screenPoint2.z = distance;
+							endedScreenPoint.z = distance;
 
-							Vector3 touchPosition2 = m_WorldCamera.ScreenToWorldPoint(screenPoint2);
-							m_Responder.OnTouchEnded(touchPosition2);
+							Vector3 endedTouchPosition = m_WorldCamera.ScreenToWorldPoint(endedScreenPoint);
+							m_Responder.OnTouchEnded(endedTouchPosition);
 							break;
 						}
 					}

@@ -103,8 +103,8 @@ namespace Bird.Fly {
             m_LoopEventSequence.Add(captureEvent);
         }
 
-        public void CaptureNoteOffForBirdAtTime (int birdIndex, float time ) {
-            AudioLoopCaptureEvent captureEvent = new AudioLoopCaptureEvent(AudioLoopCaptureEventType.NoteOff, birdIndex, time );
+        public void CaptureNoteOffForBirdAtTime (int birdIndex, float time01 ) {
+            AudioLoopCaptureEvent captureEvent = new AudioLoopCaptureEvent(AudioLoopCaptureEventType.NoteOff, birdIndex, time01 );
             m_LoopEventSequence.Add(captureEvent);
         }
     }

@@ -45,18 +45,18 @@ namespace Bird.Formation
 		public void OnIndexSelected(GridIndex index)
 		{
 			// Reverse the index.column because of Grid.
-			int index_column = (m_Grid.m_NumberOfColumns - 1) - index.column;
+			int step = (m_Grid.m_NumberOfColumns - 1) - index.column;
 
 			if (index.row > 0)
 			{
-				int index_row = index.row - 1;
+				int noteIndex = index.row - 1;
 
-				NoteIdentifier note = m_AudioController.ResolveIndexToNote(index_row);
-				SteppUtility.ReplaceNotesAtStep(m_StepSequencer, index_column, (NoteId)note);
+				NoteIdentifier note = m_AudioController.ResolveIndexToNote(noteIndex);
+				SteppUtility.ReplaceNotesAtStep(m_StepSequencer, step, (NoteId)note);
 			}
 			else
 			{
-				SteppUtility.RemoveAllNotesAtStep(m_StepSequencer, index_column);
+				SteppUtility.RemoveAllNotesAtStep(m_StepSequencer, step);
 			}
 		}
 

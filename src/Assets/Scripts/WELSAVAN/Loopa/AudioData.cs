@@ -56,17 +56,17 @@ namespace WELSAVAN.Loopa
 			{
 				for (int outputChannel = 0; outputChannel < outputBufferChannelCount; outputChannel++)
 				{
-					float m_DataFrame = dataOffset + (outputFrame - bufferFrameOffset) * sampleRateRatio;
+					float dataFrame = dataOffset + (outputFrame - bufferFrameOffset) * sampleRateRatio;
 
 					// loop
-					if (m_DataFrame >= m_LoopIndices.m_EndFrame)
+					if (dataFrame >= m_LoopIndices.m_EndFrame)
 					{
-						m_DataFrame = m_LoopIndices.m_StartFrame + (m_DataFrame - m_LoopIndices.m_StartFrame) % (m_LoopIndices.m_EndFrame - m_LoopIndices.m_StartFrame);
+						dataFrame = m_LoopIndices.m_StartFrame + (dataFrame - m_LoopIndices.m_StartFrame) % (m_LoopIndices.m_EndFrame - m_LoopIndices.m_StartFrame);
 					}
 
 					// interpolate
-					int floorFrame = Mathf.FloorToInt(m_DataFrame);
-					int ceilFrame = Mathf.CeilToInt(m_DataFrame);
+					int floorFrame = Mathf.FloorToInt(dataFrame);
+					int ceilFrame = Mathf.CeilToInt(dataFrame);
 					if (ceilFrame >= m_LoopIndices.m_EndFrame)
 					{
 						ceilFrame = m_LoopIndices.m_StartFrame;
@@ -77,7 +77,7 @@ namespace WELSAVAN.Loopa
 
 					float firstMag = m_Data[floorSample];
 					float secondMag = m_Data[ceilSample];
-					float interpolatedMag = firstMag + (secondMag - firstMag) * (m_DataFrame - floorFrame);
+					float interpolatedMag = firstMag + (secondMag - firstMag) * (dataFrame - floorFrame);
 
 					// output
 					int outputSampleIndex = outputFrame * outputBufferChannelCount + outputChannel;

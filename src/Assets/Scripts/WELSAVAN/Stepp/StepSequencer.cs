@@ -225,18 +225,18 @@ namespace WELSAVAN.Stepp
 
             if (SoundBank.IsLoaded)
             {
-                _Play();
+                StartPlaying();
             }
             else
             {
                 SoundBank.Load(this, () =>
                 {
-                    _Play();
+                    StartPlaying();
                 });
             }
         }
 
-        private void _Play()
+        private void StartPlaying()
         {
             m_IsPlaying = true;
         }

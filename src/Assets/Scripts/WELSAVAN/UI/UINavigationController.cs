@@ -9,12 +9,12 @@ namespace WELSAVAN.UI
 	{
 		private Stack<UICanvasController> m_CanvasControllers = new Stack<UICanvasController>();
 
-		public void PushCanvasController(string name, Action<UICanvasController> configure)
+		public void PushCanvasController(string prefabName, Action<UICanvasController> configure)
 		{
-			UICanvasController prefab = Resources.Load<UICanvasController>(name);
+			UICanvasController prefab = Resources.Load<UICanvasController>(prefabName);
 			if (prefab == null)
 			{
-				Debug.LogErrorFormat("Cannot push canvas controller. There is no canvas controller named '{0}'.", name);
+				Debug.LogErrorFormat("Cannot push canvas controller. There is no canvas controller named '{0}'.", prefabName);
 				return;
 			}
 

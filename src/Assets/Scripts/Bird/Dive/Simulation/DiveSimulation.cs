@@ -152,10 +152,10 @@ namespace Bird.Dive {
 		}
 
 		public void OnPressEnded(Index2D index, Vector3 worldPosition, int beatDivision) {
-			Spawner exisitingSpawner;
-			bool spawnerExists = TryGetSpawnerAtIndex(index, out exisitingSpawner);
+			Spawner existingSpawner;
+			bool spawnerExists = TryGetSpawnerAtIndex(index, out existingSpawner);
 			if (spawnerExists) {
-				var instruction = new SpawnerInstruction(exisitingSpawner, false);
+				var instruction = new SpawnerInstruction(existingSpawner, false);
 				m_InstructionQueue.Enqueue(instruction);
 			}
 			else {

@@ -136,9 +136,9 @@ namespace Bird.Fly
 			m_AudioLoopController.CaptureNoteOffForBird(birdIndex);
 		}
 
-		public void CaptureNoteOffForBirdAtTime(int birdIndex, float time)
+		public void CaptureNoteOffForBirdAtTime(int birdIndex, float time01)
 		{
-			m_AudioLoopController.CaptureNoteOffForBirdAtTime(birdIndex, time);
+			m_AudioLoopController.CaptureNoteOffForBirdAtTime(birdIndex, time01);
 		}
 
 		public void OnPressed()
