@@ -21,7 +21,7 @@ namespace Bird.Circle
 		{
 			var prefab = Resources.Load< Bird >( "Bird - Circle" );
 
-			var bird = (Bird)Instantiate( prefab ); 
+			var bird = Instantiate( prefab ); 
 			bird.Init( step );
 
 			return bird;

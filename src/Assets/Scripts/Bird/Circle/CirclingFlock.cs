@@ -86,13 +86,11 @@ namespace Bird.Circle {
         }
 
 		public bool RaiseSelectedBird() {
-			int height = m_SelectedBird.Height;
-			return SetBirdHeight(m_SelectedBird, (height + 1));
+			return SetBirdHeight(m_SelectedBird, m_SelectedBird.Height + 1);
 		}
 
 		public bool LowerSelectedBird() {
-			int height = m_SelectedBird.Height;
-			return SetBirdHeight(m_SelectedBird, (height - 1));
+			return SetBirdHeight(m_SelectedBird, m_SelectedBird.Height - 1);
 		}
 
 		private bool SetBirdHeight(Bird bird, int height) {

@@ -138,8 +138,7 @@ namespace Bird.Circle {
 			Vector3 previousScreenPosition = screenPosition - screenDelta;
 			Vector3 previousWorldPosition = m_Camera.ScreenToWorldPoint(previousScreenPosition);
             Vector3 currentWorldPosition = m_Camera.ScreenToWorldPoint(screenPosition);
-            var worldDelta = currentWorldPosition - previousWorldPosition;
-			return worldDelta;
+			return currentWorldPosition - previousWorldPosition;
 		}
 
     }

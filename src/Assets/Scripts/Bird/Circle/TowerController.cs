@@ -82,15 +82,13 @@ namespace Bird.Circle {
 
 		public void OnRaiseBirdPressed() {
 			if (m_Flock.RaiseSelectedBird()) {
-				var bird = m_Flock.SelectedBird;
-                UpdateSequencerForBird(bird);
+                UpdateSequencerForBird(m_Flock.SelectedBird);
             }
 		}
 
 		public void OnLowerBirdPressed() {
 			if (m_Flock.LowerSelectedBird()) {
-				var bird = m_Flock.SelectedBird;
-				UpdateSequencerForBird(bird);
+				UpdateSequencerForBird(m_Flock.SelectedBird);
 			}
 		}
 

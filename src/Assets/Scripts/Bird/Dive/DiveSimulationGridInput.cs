@@ -200,7 +200,7 @@ namespace Bird.Dive
 
 		Vector3 ScreenToWorldPoint(Vector2 screenPoint)
 		{
-			Vector3 screenPoint3D = (Vector3)screenPoint;
+			Vector3 screenPoint3D = screenPoint;
 
 			Vector2 screenBottomLeft = m_Camera.ViewportToScreenPoint(m_ViewportRect.min);
 			Vector2 screenTopRight = m_Camera.ViewportToScreenPoint(m_ViewportRect.max);
@@ -212,8 +212,7 @@ namespace Bird.Dive
 
 			screenPoint3D += (m_Camera.transform.forward * (depth - m_Camera.transform.position.z));
 
-			Vector3 worldPoint = m_Camera.ScreenToWorldPoint(screenPoint3D);
-			return worldPoint;
+			return m_Camera.ScreenToWorldPoint(screenPoint3D);
 		}
 
 		Index2D IndexForScreenPosition(Vector2 position)
@@ -241,9 +240,7 @@ namespace Bird.Dive
 			Vector2 cellSize = new Vector2(screenSize.x / m_NumberOfColumns, screenSize.y / m_NumberOfRows);
 
 			Vector2 indexPosition = new Vector2(index.x * cellSize.x + screenBottomLeft.x, index.y * cellSize.y + screenBottomLeft.y);
-			Vector2 indexCenterPosition = indexPosition + (cellSize / 2f);
-
-			return indexCenterPosition;
+			return indexPosition + (cellSize / 2f);
 		}
 
 		public Vector3 WorldPositionForIndex(Index2D index)
@@ -275,9 +272,7 @@ namespace Bird.Dive
 		{
 			float cycleDuration = m_InputSecondsPerBeatDivision * m_AvailableBeatDivisions.Length;
 			float cycleProgress = Mathf.Repeat(duration, cycleDuration);
-			float cycleProgress01 = cycleProgress / cycleDuration;
-
-			return cycleProgress01;
+			return cycleProgress / cycleDuration;
 		}
 	}
 }

@@ -43,8 +43,7 @@ namespace Bird.Draw {
 
 		public int IndexAfterBeatDenominator(int beatDenominator) {
 			int index = IndexOfBeatDenominator(beatDenominator);
-			int nextIndex = (index + 1) % m_BeatDenominators.Length;
-			return nextIndex;
+			return (index + 1) % m_BeatDenominators.Length;
 		}
 
 		public BeatDenominator NextBeatDenominator(int currentBeatDenominator) {

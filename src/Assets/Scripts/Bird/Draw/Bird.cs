@@ -236,8 +236,7 @@ namespace Bird.Draw
 		// Music Generator
 
 		public void InitMusicalSequenceGenerator(int octave) {
-			var notes = m_MusicalSequenceGenerator.m_RootNote;
-			m_MusicalSequenceGenerator.m_RootNote = notes + (octave * 12);
+			m_MusicalSequenceGenerator.m_RootNote += octave * MusicalScale.OneOctave;
 		}
 
 		public void SetMusicalScale(MusicalScale musicalScale) {

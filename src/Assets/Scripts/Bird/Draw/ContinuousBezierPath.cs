@@ -104,9 +104,7 @@ namespace Bird.Draw
 			var angle = Vector3.Angle (directionToOther, directionToControlPoint) * Mathf.Deg2Rad;
 			var desiredLength = (otherPoint - point).magnitude * m_ControlPointLength01;
 			var controlPointOffset = Mathf.Clamp(desiredLength / Mathf.Cos(angle), m_MinimumControlPointLength, m_MaximumControlPointLength);
-			var controlPoint = point + (directionToControlPoint * controlPointOffset);
-
-			return controlPoint;
+			return point + (directionToControlPoint * controlPointOffset);
 		}
 
 		// Utility

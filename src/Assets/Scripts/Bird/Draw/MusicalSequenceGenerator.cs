@@ -19,8 +19,7 @@ namespace Bird.Draw
 			for (var i = 0; i < path.Length; i++) {
 				var curve = path.Curves[i];
 				var direction = BezierCurve.StraightDirectionOfCurve(curve);
-				const float Rad2Deg = 57.29578f;
-				var angle = (Mathf.Atan2 (direction.y, direction.x) * Rad2Deg);
+				var angle = (Mathf.Atan2 (direction.y, direction.x) * Mathf.Rad2Deg);
 				var inverseAngleStart = -90f;
 				var inverseAngle = 360 - ((angle + 360 + inverseAngleStart) % 360);
 				var note = AngleToNote (inverseAngle);
@@ -33,8 +32,7 @@ namespace Bird.Draw
 
 		private NoteIdentifier AngleToNote(float angle) {
 			var index = Mathf.FloorToInt ((angle / 360) * (m_MusicalScale.Length * m_OctaveCount));
-			var note = m_MusicalScale.NoteAtIndex (index, m_RootNote);
-			return note;
+			return m_MusicalScale.NoteAtIndex (index, m_RootNote);
 		}
 	}
 }

@@ -163,9 +163,7 @@ namespace Bird.Draw {
 
 		private Boolean ViewportRectContainsScreenPoint(Vector2 screenPoint) {
 			var viewportPoint = (Vector2)m_Camera.ScreenToViewportPoint (screenPoint);
-			var viewportRectContainsPoint = m_ViewportRect.Contains (viewportPoint);
-
-			return viewportRectContainsPoint;
+			return m_ViewportRect.Contains (viewportPoint);
 		}
 
 		private Vector2 ClampScreenPositionToViewport(Vector2 screenPoint) {

@@ -98,8 +98,7 @@ namespace Bird.Flow
 
 		private double au_ProcessSimulationTime()
 		{
-			double currentTime = AudioSettings.dspTime;
-			return m_SimulationTime.AdvanceToTime(currentTime);
+			return m_SimulationTime.AdvanceToTime(AudioSettings.dspTime);
 		}
 
 		private void InitializeActors()
@@ -164,8 +163,7 @@ namespace Bird.Flow
 					collider.Position = worldPosition;					
 
 					int noteIndex = (column * m_GridRowCount) + row;
-					NoteIdentifier noteAtIndex = m_MusicalScale.NoteAtIndex(noteIndex, m_OriginNote);
-					collider.m_Note = noteAtIndex;					
+					collider.m_Note = m_MusicalScale.NoteAtIndex(noteIndex, m_OriginNote);					
 
 					m_Colliders.Add(collider);
 				}
@@ -239,8 +237,7 @@ namespace Bird.Flow
 			Vector3 upperRightWorld = m_Camera.ViewportToWorldPoint(upperRightViewport);
 
 			Vector3 size = upperRightWorld - lowerLeftWorld;
-			Rect rect = new Rect(lowerLeftWorld, size);
-			return rect;
+			return new Rect(lowerLeftWorld, size);
 		}
 
 		private void OnDrawGizmos()

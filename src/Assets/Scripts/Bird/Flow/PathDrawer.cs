@@ -175,8 +175,7 @@ namespace Bird.Flow {
             var screenPosition = (Vector3)screenPoint;
             var distanceFromCamera = (transform.position - m_WorldCamera.transform.position).magnitude;
 			screenPosition.z = distanceFromCamera;
-            var worldPosition = m_WorldCamera.ScreenToWorldPoint(screenPosition);
-            return worldPosition;
+            return m_WorldCamera.ScreenToWorldPoint(screenPosition);
         }
 
         private bool IsPositionValidForPath(Vector3 position) {

@@ -76,7 +76,7 @@ namespace Bird.Fly
         {
             get
             {
-                return (float)m_WriteIndex.CurrentIndex / (float)(m_WriteIndex.Length - 1);
+                return (float)m_WriteIndex.CurrentIndex / (m_WriteIndex.Length - 1);
             }
         }
 
@@ -84,7 +84,7 @@ namespace Bird.Fly
         {
             get
             {
-                return (float)m_ReadIndex.CurrentIndex / (float)(m_ReadIndex.Length - 1);
+                return (float)m_ReadIndex.CurrentIndex / (m_ReadIndex.Length - 1);
             }
         }
 
@@ -116,7 +116,7 @@ namespace Bird.Fly
 
                 if (m_RampReadOverNextBuffer)
                 {
-                    rampProgress01 = (float)(i) / (float)(destinationBuffer.Length - 1);
+                    rampProgress01 = (float)(i) / (destinationBuffer.Length - 1);
                 }
 
                 destinationBuffer[i] += m_Buffer[m_ReadIndex.CurrentIndex] * rampProgress01;

@@ -40,8 +40,7 @@ namespace Bird.Fly {
                 float loopTime = m_Loop.Time01;
                 foreach (AudioLoopCaptureEvent captureEvent in m_LoopEventSequence ) {
                     if ( captureEvent.m_Reported == false ) {
-                        float captureEventTime = captureEvent.m_Time01;
-                        if ( loopTime >= captureEventTime ) {
+                        if ( loopTime >= captureEvent.m_Time01 ) {
                             m_Responder.OnAudioLoopPlaybackEvent(captureEvent);
                             captureEvent.m_Reported = true;
                         }

@@ -18,8 +18,7 @@ namespace Bird.Fly
 		public static MusicalGridCell Create()
 		{
 			MusicalGridCell prefab = Resources.Load<MusicalGridCell>("MusicalGridCell - Fly");
-			MusicalGridCell instance = Instantiate(prefab);
-			return instance;
+			return Instantiate(prefab);
 		}
 
 		private void Awake()

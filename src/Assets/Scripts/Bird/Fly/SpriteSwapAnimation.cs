@@ -40,8 +40,7 @@ namespace Bird.Fly
 		private void AdvanceFrame()
 		{
 			int nextFrameIndex = (m_CurrentSpriteIndex + 1) % m_Sprites.Length;
-			Sprite sprite = m_Sprites[nextFrameIndex];
-			m_SpriteRenderer.sprite = sprite;
+			m_SpriteRenderer.sprite = m_Sprites[nextFrameIndex];
 			m_CurrentSpriteIndex = nextFrameIndex;
 		}
 	}

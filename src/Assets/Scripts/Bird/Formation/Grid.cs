@@ -99,20 +99,17 @@ namespace Bird.Formation
 
 		public void OnInputBegan(Vector3 position)
 		{
-			GridIndex index = PositionToIndex(position);
-			SelectIndex(index);
+			SelectIndex(PositionToIndex(position));
 		}
 
 		public void OnInputMoved(Vector3 position)
 		{
-			GridIndex index = PositionToIndex(position);
-			SelectIndex(index);
+			SelectIndex(PositionToIndex(position));
 		}
 
 		public void OnInputEnded(Vector3 position)
 		{
-			GridIndex index = PositionToIndex(position);
-			SelectIndex(index);
+			SelectIndex(PositionToIndex(position));
 		}
 
 		private GridIndex PositionToIndex(Vector3 position)

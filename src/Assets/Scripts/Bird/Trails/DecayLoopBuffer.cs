@@ -153,14 +153,12 @@ namespace Bird.Trails
                 // Fade in at the beginning.
                 if (m_WrittenCount < m_XFadeLength)
                 {
-                    float amplitude = (float)m_WrittenCount / (float)(m_XFadeLength - 1);
-                    return amplitude;
+                    return (float)m_WrittenCount / (m_XFadeLength - 1);
                 }
                 // Fade out at the end.
                 else if ( m_WrittenCount >= m_WriteLength - m_XFadeLength)
                 {
-                    float amplitude = (float)(m_WriteLength - 1 - m_WrittenCount) / (float)m_XFadeLength;
-                    return amplitude;
+                    return (float)(m_WriteLength - 1 - m_WrittenCount) / m_XFadeLength;
                 }
                 else
                 {

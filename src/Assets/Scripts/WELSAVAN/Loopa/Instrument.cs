@@ -118,8 +118,7 @@ namespace WELSAVAN.Loopa
 					Note soundBankNote;
 					if (m_SoundBank.TryGetNote(note.m_NoteId, out soundBankNote))
 					{
-						float nextDataOffset = soundBankNote.AddToBuffer(bufferData, bufferChannelCount, outputBufferSampleRate, note.m_Envelope, note.m_CurrentPosition, 0);
-						note.m_CurrentPosition = nextDataOffset;
+						note.m_CurrentPosition = soundBankNote.AddToBuffer(bufferData, bufferChannelCount, outputBufferSampleRate, note.m_Envelope, note.m_CurrentPosition, 0);
 					}
 					else
 					{

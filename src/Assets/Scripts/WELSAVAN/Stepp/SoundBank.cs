@@ -160,9 +160,7 @@ namespace WELSAVAN.Stepp
                 {
                     soundBank.Load(loader, delegate (float progress01)
                     {
-                        float p = (progress01PerSoundBank * index) + (progress01PerSoundBank * progress01);
-                    
-                        progressCallback?.Invoke(p);
+                        progressCallback?.Invoke((progress01PerSoundBank * index) + (progress01PerSoundBank * progress01));
                     }, null);
                 }
                 

@@ -189,13 +189,11 @@ namespace WELSAVAN.Stepp
 
                     if (currentStep != Stepper.NoStep)
                     {
-                        int frameIndex = frameWhereNextBeatHappens;
-
                         List<NoteId> notes = m_Sequence.NotesForStepNonAlloc(currentStep);
 
                         foreach (NoteId noteId in notes)
                         {
-                            m_Instrument.TriggerNote(noteId, frameIndex);
+                            m_Instrument.TriggerNote(noteId, frameWhereNextBeatHappens);
                         }
 
                         m_HasStepped = true;

@@ -99,8 +99,8 @@ namespace Bird.Dive {
 				return;
 			}
 			
-			double dSimulationStep = au_ProcessSimulationTime();
-			if (dSimulationStep == SimulationTime.InvalidTimeStep) {
+			double simulationStep = au_ProcessSimulationTime();
+			if (simulationStep == SimulationTime.InvalidTimeStep) {
 				return;
 			}
 			
@@ -112,8 +112,7 @@ namespace Bird.Dive {
 				au_UpdateSpawners();
 			}
 
-			float fSimulationStep = (float)dSimulationStep;
-			au_UpdateActors(fSimulationStep);
+			au_UpdateActors((float)simulationStep);
 			au_ProcessCollision();
 
 			m_Instrument.Render(bufferData, bufferChannelCount, m_OutputSampleRate);

@@ -20,8 +20,7 @@ namespace Bird.Dive {
 				Debug.Log("All objects in use.");
 				return default(T);
 			}
-			T obj = m_Pool.Dequeue();
-			return obj;
+			return m_Pool.Dequeue();
 		}
 
 		public void Return(T obj) {
