@@ -26,10 +26,10 @@ public class BirdIntegrator : MonoBehaviour {
         
         // calculation of the force which the object is pulled towards its target
         var stoppingSlowdown = Mathf.Min(distanceMagnitude, m_StoppingDistance) * m_MaximumVelocity / m_StoppingDistance; // slows the bird down as it comes close to the target
-        var desiredVelocity = direction * stoppingSlowdown - m_Velocity; // The vector that we apply as force in our spring integrator. 
+        var steering = direction * stoppingSlowdown - m_Velocity; // The vector that we apply as force in our spring integrator. 
         
         // forcing the object to apply that force to itself
-        ApplyForce( desiredVelocity );
+        ApplyForce( steering );
 	}
 
 	void ApplyForce( Vector3 force )

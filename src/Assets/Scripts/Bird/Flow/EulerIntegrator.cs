@@ -51,8 +51,8 @@ namespace Bird.Flow
 
 		public void SteerTowards(Vector3 direction)
 		{
-			Vector3 desiredVelocity = direction * m_MaximumVelocity - m_Velocity;
-			ApplyForce(desiredVelocity);
+			Vector3 steering = direction * m_MaximumVelocity - m_Velocity;
+			ApplyForce(steering);
 		}
 
 		public void SetPosition(Vector3 position)

@@ -50,9 +50,9 @@ namespace Bird.Formation
 			m_SelectedRows = new int?[m_NumberOfColumns];
 
 			float columnWidth = m_Size.x / m_NumberOfColumns;
-			float cellWidth = m_Size.y / m_NumberOfRows;
+			float rowHeight = m_Size.y / m_NumberOfRows;
 
-			Vector3 cellScale = new Vector3(cellWidth, cellWidth, 1.0f);
+			Vector3 cellScale = new Vector3(rowHeight, rowHeight, 1.0f);
 
 			for (int column = 0; column < m_NumberOfColumns; ++column)
 			{
@@ -63,7 +63,7 @@ namespace Bird.Formation
 
 					Vector3 cellPosition = Vector3.zero;
 					cellPosition.x = LocalMin.x + (columnWidth * column) + columnWidth * 0.5f;
-					cellPosition.y = LocalMin.y + (cellWidth * row) + cellWidth * 0.5f;
+					cellPosition.y = LocalMin.y + (rowHeight * row) + rowHeight * 0.5f;
 
 					cell.transform.localPosition = cellPosition;
 					cell.transform.localScale = cellScale;
