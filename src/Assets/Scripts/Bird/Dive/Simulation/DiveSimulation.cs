@@ -126,8 +126,7 @@ namespace Bird.Dive {
 		}
 
 		private void au_ProcessInstructionQueue() {
-			while (m_InstructionQueue.Count > 0) {
-				m_InstructionQueue.TryDequeue(out SpawnerInstruction instruction);
+			while (m_InstructionQueue.TryDequeue(out SpawnerInstruction instruction)) {
 				if (instruction.m_Create) {
 					var prototype = instruction.m_Spawner;
 					var instance = m_SpawnerReusePool.Use();
@@ -232,8 +231,7 @@ namespace Bird.Dive {
 
 		private void DispatchEvents() {
 			
-			while (m_EventsCreateQueue.Count > 0) {
-				m_EventsCreateQueue.TryDequeue(out System.Object obj);
+			while (m_EventsCreateQueue.TryDequeue(out System.Object obj)) {
 				if (obj is Spawner) {
 					Spawner spawner = (Spawner)obj;
 					OnSpawnerCreated?.Invoke(spawner);
@@ -246,13 +244,11 @@ namespace Bird.Dive {
 					Debug.LogError("Unknown object found in creation report.");
 				}
 			}
-			while (m_EventsBeatQueue.Count > 0) {
-				m_EventsBeatQueue.TryDequeue(out System.Object obj);
+			while (m_EventsBeatQueue.TryDequeue(out System.Object obj)) {
 				var spawner = obj as Spawner;
 				OnSpawnerBeat?.Invoke(spawner);
 			}
-			while (m_EventsDestroyQueue.Count > 0) {
-				m_EventsDestroyQueue.TryDequeue(out System.Object obj);
+			while (m_EventsDestroyQueue.TryDequeue(out System.Object obj)) {
 				if (obj is Spawner) {
 					Spawner spawner = (Spawner)obj;
 					OnSpawnerDestroyed?.Invoke(spawner);
